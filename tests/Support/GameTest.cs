@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GameTests
+{
+    /// <summary>
+    /// Each test starts the program afresh in the stand-in engine: a new progress file and
+    /// streaming-assets folder, a main camera, a clip for any sound, the game's statics back to
+    /// their first values. A test fails if the engine logged an error.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string Dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+        protected string Assets => Path.Combine(Dir, "StreamingAssets");
+
+        protected GameTest()
+        {
+            Directory.CreateDirectory(Assets);
+            AppStore.Store.Reset();
+            Restart();
+        }
+
+        /// <summary>What a restart of the program does: all starts again but the progress file and the store account.</summary>
+        protected void Restart()
+        {
+            Host.Reset();
+            Host.UsePrefsFile(Path.Combine(Dir, "prefs.txt"));
+            ResetStatics();
+            Application.streamingAssetsPath = Assets;
+            Resources.Provider = (path, type) => type == typeof(AudioClip) ? new AudioClip(path, 1f) : null;
+            var cam = new GameObject("Main Camera").AddComponent<Camera>();
+            cam.transform.position = new Vector3(0, 0, -10);
+            Object.DontDestroyOnLoad(cam);
+        }
+
+        static void ResetStatics()
+        {
+            foreach (var type in typeof(GameManager).Assembly.GetTypes())
+            {
+                if (type.Name.Contains('<') || type.IsGenericTypeDefinition) continue;
+                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                if (type.TypeInitializer == null) continue;
+                // Reflection will not run a static constructor twice; a call from IL does.
+                var rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, type.Module, true);
+                var il = rerun.GetILGenerator();
+                il.Emit(OpCodes.Call, type.TypeInitializer);
+                il.Emit(OpCodes.Ret);
+                rerun.Invoke(null, null);
+            }
+        }
+
+        /// <summary>A placeholder PNG (only its header: the stand-in reads no pixels) under the streaming assets.</summary>
+        protected void Png(string path, int width = 4, int height = 4)
+        {
+            var file = Path.Combine(Assets, path);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            var b = new byte[33];
+            new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(b, 0);
+            for (int i = 0; i < 4; i++) { b[16 + i] = (byte)(width >> (24 - 8 * i)); b[20 + i] = (byte)(height >> (24 - 8 * i)); }
+            File.WriteAllBytes(file, b);
+        }
+
+        protected static T Add<T>(string name, Transform parent = null) where T : Component
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            if (parent != null) go.transform.SetParent(parent, false);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        protected static RectTransform Rect(string name, Transform parent = null) => Add<RectTransform>(name, parent);
+
+        protected static int Count(string sound) => Host.Played.FindAll(s => s == sound).Count;
+
+        public virtual void Dispose()
+        {
+            try { Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors)); }
+            finally { try { Directory.Delete(Dir, true); } catch (IOException) { } }
+        }
+    }
+}
