@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -31,13 +32,9 @@ namespace GameTests
         protected void Restart()
         {
             Host.Reset();
-            Host.UsePrefsFile(Path.Combine(Dir, "prefs.txt"));
+            Scenes.Setup(Assets, Path.Combine(Dir, "prefs.txt"));
+            Levels.Register();
             ResetStatics();
-            Application.streamingAssetsPath = Assets;
-            Resources.Provider = (path, type) => type == typeof(AudioClip) ? new AudioClip(path, 1f) : null;
-            var cam = new GameObject("Main Camera").AddComponent<Camera>();
-            cam.transform.position = new Vector3(0, 0, -10);
-            Object.DontDestroyOnLoad(cam);
         }
 
         static void ResetStatics()
@@ -76,6 +73,43 @@ namespace GameTests
         }
 
         protected static RectTransform Rect(string name, Transform parent = null) => Add<RectTransform>(name, parent);
+
+        /// <summary>Loads a scene as the engine does at start, without a loading screen.</summary>
+        protected static void Load(string scene)
+        {
+            SceneManager.LoadScene(scene);
+            Host.Frame();
+        }
+
+        protected static void Tap(string target) => Host.Click(Scenes.Targets[target]);
+
+        /// <summary>Runs frames until done holds, for at most the given seconds; says whether it held.</summary>
+        protected static bool RunUntil(Func<bool> done, float seconds = 30)
+        {
+            for (int frames = (int)(seconds * 60); !done(); frames--)
+            {
+                if (frames <= 0) return false;
+                Host.Frame();
+            }
+            return true;
+        }
+
+        protected static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+        /// <summary>Runs until the page of type T is up and its OnLoadingRemoved has run.</summary>
+        protected static bool Arrive<T>(float seconds = 30) where T : BasePageManager
+        {
+            if (!RunUntil(() => Find<T>() is T page && page.isReady && !Loading.isLoading, seconds)) return false;
+            Host.Frame();
+            return true;
+        }
+
+        /// <summary>Enters a scene the way the game does, through the loading screen.</summary>
+        protected static void Enter<T>(string scene) where T : BasePageManager
+        {
+            Loading.Create(scene);
+            Assert.True(Arrive<T>(), scene + " did not come up");
+        }
 
         protected static int Count(string sound) => Host.Played.FindAll(s => s == sound).Count;
 
