@@ -203,12 +203,14 @@ public class RoomViewController : BaseView{
     {
         // DOKill stops the yoyo pulse started in OnCandleToolHover. The scale is reset because the
         // tween can stop anywhere between 1 and 1.1.
-        matchboxTool.DOKill();
+        matchboxTool.transform.DOKill();
         matchboxTool.transform.localScale = Vector3.one;
 
         matchBox.gameObject.SetActive(true);
         matchBox.GetComponent<Animator>().enabled = true;
         matchboxTool.colliders[0] = matchBox.GetComponent<Collider2D>();
+        // Striking disabled it; a new drag must be able to strike again.
+        matchboxTool.colliders[0].enabled = true;
         matchboxTool.colliders[1] = null;
         matchboxTool.colliders[2] = null;
         matchboxTool.onHoverCollisionsEvt.RemoveAllListeners();
