@@ -13,7 +13,10 @@ public class BedroomViewController : BaseView
 	public BoxSprite m_box;
 	public void Init ()
 	{
-        
+		// A bedroom decorated on an earlier visit opens with those choices again.
+		if (BedroomController.recordId.Count > 0) {
+			bedroom.ShowDecorated ();
+		}
 	}
 	public void ChangeSofa(GameObject go)
 	{
