@@ -52,7 +52,8 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         dragTarget.DOKill();
         m_IsDragging = true;
         InputUtil.isOnUI = true;
-        m_Offset = dragTarget.position - PointerWorld(eventData);
+        // Grabbed where the press was, which the pointer may have left when the drag begins.
+        m_Offset = dragTarget.position - Camera.main.ScreenToWorldPoint(eventData.pressPosition);
         if (OnBeginDragAction != null)
         {
             OnBeginDragAction(this, eventData);

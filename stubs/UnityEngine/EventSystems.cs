@@ -34,7 +34,7 @@ namespace UnityEngine.EventSystems
         readonly List<GameObject> m_Hovered = new List<GameObject>();
         GameObject m_Down, m_Click, m_Drag;
         bool m_Pressed, m_Dragging;
-        Vector2 m_Last;
+        Vector2 m_Last, m_PressPosition;
 
         internal static void Reset() => current = new EventSystem();
 
@@ -68,7 +68,8 @@ namespace UnityEngine.EventSystems
         internal void Process()
         {
             Vector2 pos = Input.mousePosition;
-            var data = new PointerEventData { position = pos, delta = pos - m_Last, pressPosition = m_Last };
+            if (Input.GetMouseButtonDown(0)) m_PressPosition = pos;
+            var data = new PointerEventData { position = pos, delta = pos - m_Last, pressPosition = m_PressPosition };
             var hit = Raycast(pos);
 
             var chain = new List<GameObject>();
