@@ -159,7 +159,6 @@ namespace GameTests
             var close = Scenes.Button("BtnClose", popup.container, 250, 200, popup.Close).GetComponent<RectTransform>();
             Ui<RectTransform>("yes", close).localScale = Vector3.zero;
             Ui<RectTransform>("no", close);
-            Targets["close"] = close.gameObject;
             return close;
         }
 

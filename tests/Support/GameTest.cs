@@ -81,7 +81,11 @@ namespace GameTests
             Host.Frame();
         }
 
-        protected static void Tap(string target) => Host.Click(Scenes.Targets[target]);
+        /// <summary>What the scene names so, else the live object of that name (in an open popup, say).</summary>
+        protected static GameObject Named(string name) =>
+            Scenes.Targets.TryGetValue(name, out var go) && go ? go : System.Array.Find(Object.FindObjectsOfType<Transform>(), t => t.name == name).gameObject;
+
+        protected static void Tap(string target) => Host.Click(Named(target));
 
         /// <summary>Runs frames until done holds, for at most the given seconds; says whether it held.</summary>
         protected static bool RunUntil(Func<bool> done, float seconds = 30)
@@ -109,6 +113,43 @@ namespace GameTests
         {
             Loading.Create(scene);
             Assert.True(Arrive<T>(), scene + " did not come up");
+        }
+
+        protected static Vector3 Pos(string target) => Named(target).transform.position;
+
+        /// <summary>Presses at the first world point, passes through the others (steps frames each leg), releases.</summary>
+        protected static void DragPath(int steps, params Vector3[] points)
+        {
+            Host.PointerDown(Host.ScreenPoint(points[0]));
+            for (int i = 1; i < points.Length; i++)
+                for (int s = 1; s <= steps; s++)
+                    Host.PointerMove(Host.ScreenPoint(Vector3.Lerp(points[i - 1], points[i], (float)s / steps)));
+            Host.PointerUp();
+        }
+
+        /// <summary>Drags a tool there and lets go.</summary>
+        protected static void DragTo(string tool, Vector3 world, int steps = 10) => DragPath(steps, Pos(tool), world);
+
+        /// <summary>Drags a tool to and fro over a w by h area, rows 0.2 apart, then lets go.</summary>
+        protected static void Scribble(string tool, Vector3 center, float w, float h)
+        {
+            var points = new System.Collections.Generic.List<Vector3> { Pos(tool) };
+            for (float y = -h / 2; y <= h / 2 + 0.01f; y += 0.2f)
+            {
+                points.Add(center + new Vector3(-w / 2, y));
+                points.Add(center + new Vector3(w / 2, y));
+            }
+            DragPath(10, points.ToArray());
+        }
+
+        /// <summary>Opens a level from a map that reached it, and waits through its storyboard and menu.</summary>
+        protected void Play(int level)
+        {
+            UnlockManager.instance.SetMapLevel(level);
+            Png($"storyboard/{level}.png");
+            Enter<GamePageManager>("Level" + level);
+            Assert.True(RunUntil(() => Find<StoryBoardPopup>() == null, 8));
+            Host.Run(2.5f);
         }
 
         protected static int Count(string sound) => Host.Played.FindAll(s => s == sound).Count;

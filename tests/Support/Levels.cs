@@ -112,7 +112,7 @@ namespace GameTests
             p.shadingTop = Thing<SpriteRenderer>("ShadingTop", p.eyeContainer);
             p.rangeCollider = Box("EyeRange", p.eyeContainer, 0, 0, 2, 1);
             p.rangeCollider.gameObject.layer = LayerMask.NameToLayer("DecorateRangeLayer");
-            p.secondContent = Ui<RectTransform>("SecondContent", p.container, 0, -200, 500, 100);
+            p.secondContent = Ui<RectTransform>("SecondContent", Ui<RectTransform>("Viewport", p.container, 0, -200, 500, 100));
             p.colorIcons = Bar(p, "Colors", p.ChangeColor, "color_-1", "color_0", "color_3");
             p.eyelashIcons = Bar(p, "Eyelashes", p.ChangeEyeLash, "eyelash_0", "eyelash_2");
             p.tagIcons = Bar(p, "Gems", p.AddDiamod, "gem_0", "gem_1");
@@ -133,7 +133,7 @@ namespace GameTests
             p.shading = Thing<SpriteRenderer>("Shading", p.mouthContainer);
             p.rangeCollider = Box("MouthRange", p.mouthContainer, 0, 0, 2.4f, 1.2f);
             p.rangeCollider.gameObject.layer = LayerMask.NameToLayer("DecorateRangeLayer");
-            p.secondContent = Ui<RectTransform>("SecondContent", p.container, 0, -200, 500, 100);
+            p.secondContent = Ui<RectTransform>("SecondContent", Ui<RectTransform>("Viewport", p.container, 0, -200, 500, 100));
             p.color1Icons = Bar(p, "LipColors", p.ChangeLipstickColor, "lip_-1", "lip_0", "lip_2");
             p.tagIcons = Bar(p, "LipGems", p.AddDiamod, "lipgem_0", "lipgem_1");
             p.shadingIcons = Bar(p, "LipShadings", p.ChangeLipShading, "lipshading_0", "lipshading_1");
@@ -248,7 +248,6 @@ namespace GameTests
                 var slot = Ui<RectTransform>(id.ToString(), p.bottlesContainer, -280 + 80 * (id - 1), 0, 70, 120);
                 Ui<RectTransform>("cap", slot, 0, 60, 40, 20);
                 var bottle = Tool<CollisionTriggerTool>("bottle", slot, 0, 0);
-                Targets["bottle" + id] = bottle.gameObject;
                 bottle.GetComponent<Image>().sprite = Sprite("bottle" + id);
                 Thing<ParticleSystem>("magicwater", bottle.transform);
                 bottle.gameObject.AddComponent<BottleTool>();
@@ -281,7 +280,7 @@ namespace GameTests
             p.diamodContainer = Thing<Transform>("Diamods", p.cakecontainer);
             p.rangeCollider = Box("CakeRange", p.cakecontainer, 0, 0, 3, 1);
             p.rangeCollider.gameObject.layer = LayerMask.NameToLayer("DecorateRangeLayer");
-            p.secondContent = Ui<RectTransform>("SecondContent", p.container, 0, -200, 500, 100);
+            p.secondContent = Ui<RectTransform>("SecondContent", Ui<RectTransform>("Viewport", p.container, 0, -200, 500, 100));
             p.creamIcons = Bar(p, "Creams", p.ChangeCream, "cream_1", "cream_2");
             p.patternIcons = Bar(p, "Patterns", p.ChangePattern, "pattern_1", "pattern_2");
             p.decorationIcons = Bar(p, "CakeGems", p.AddDiamod, "cakegem_1", "cakegem_2");
@@ -401,7 +400,6 @@ namespace GameTests
             mixer.enabled = false;
             mixer.onTouchClick.AddPersistentListener((UnityAction<UITouchScale>)p.Mixing, mixer);
             Ui<Image>("Light", mixer.transform).gameObject.SetActive(false);
-            Targets["mixer"] = mixer.gameObject;
             p.bowlWater = Ui<Image>("BowlWater", p.bowContainer).rectTransform;
             p.bowlWater.GetComponent<Image>().fillAmount = 0;
             p.bowlWater.GetComponent<Image>().raycastTarget = false;
@@ -430,7 +428,6 @@ namespace GameTests
             for (int id = 1; id <= 8; id++)
             {
                 var bottle = Tool<CollisionTriggerTool>(id.ToString(), p.bottlesContainer, -280 + 80 * (id - 1), 0);
-                Targets["maskBottle" + id] = bottle.gameObject;
                 bottle.colliders = new Collider2D[] { bowl };
                 On(bottle.onHoverCollisionsEvt, p.OnHoverBowl, bottle);
             }

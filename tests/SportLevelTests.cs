@@ -1,0 +1,81 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GameTests
+{
+    public class SportLevelTests : GameTest
+    {
+        static Vector3 SliderAt(Slider s, float value) => s.transform.TransformPoint(new Vector3((value - 0.5f) * 400, 0));
+
+        static Vector3 DialAt(CircleSlider c, float degrees) =>
+            c.transform.TransformPoint(new Vector3(Mathf.Cos(degrees * Mathf.Deg2Rad), Mathf.Sin(degrees * Mathf.Deg2Rad)) * 150);
+
+        /// <summary>Ten strokes: up to the far end and back to the start.</summary>
+        static void Strokes(Slider s, int count = 10)
+        {
+            for (int i = 0; i < count; i++) DragPath(1, SliderAt(s, 0), SliderAt(s, 1), SliderAt(s, 0));
+        }
+
+        void Exercise(int index)
+        {
+            Tap("Anim_" + index);
+            Host.Run(0.5f);
+        }
+
+        [Fact]
+        public void NineExercisesEachMarkTheTipBoardAndTheLastEndsTheLevel()
+        {
+            Play(5);
+            var page = SportPageManager.Instance;
+            var view = page.viewController;
+            foreach (var index in new[] { 1, 2, 3, 4, 5, 6, 9 })
+            {
+                Exercise(index);
+                Assert.False(page.selectPage.gameObject.activeSelf);
+                Strokes(view.sliderController, index == 1 ? 9 : 10);
+                if (index == 1)
+                {
+                    Host.Run(0.3f);
+                    Assert.Equal(0.9f, page.uiController.progressBar.fillAmount, 2);
+                    var slider = view.sliderController;
+                    DragPath(1, SliderAt(slider, 0), SliderAt(slider, 0.4f), SliderAt(slider, 0.2f));
+                    Assert.Equal(0.4f, slider.value, 2);
+                    DragPath(1, SliderAt(slider, 0), SliderAt(slider, 0.7f), SliderAt(slider, 0.8f));
+                    Assert.Equal(0.7f, slider.value, 2);
+                    Host.Run(0.3f);
+                    Assert.Equal(0.95f, page.uiController.progressBar.fillAmount, 2);
+                    Host.Tap(Host.ScreenPoint(SliderAt(slider, 0)));
+                }
+                Host.Run(4.2f);
+                Assert.True(page.selectPage.gameObject.activeSelf);
+                Assert.Equal(Vector3.one, page.selectPage.okIcons[index - 1].localScale);
+            }
+            Assert.Equal(1, Count("lv5/6"));
+
+            Exercise(8);
+            var dial = view.circleSliderController;
+            var turns = new Vector3[10 * 12 + 1];
+            for (int i = 0; i < turns.Length; i++) turns[i] = DialAt(dial, (i * 30 + 10) % 360);
+            Host.PointerMove(Host.ScreenPoint(turns[0]));
+            DragPath(1, turns);
+            Assert.Equal(10, dial.aroundCount);
+            Host.Run(4.2f);
+            Assert.Equal(Vector3.one, page.selectPage.okIcons[7].localScale);
+
+            Exercise(7);
+            Tap("start");
+            Host.Run(1.2f);
+            for (int i = 0; i < 10; i++) Tap("add");
+            Assert.False(page.uiController.displaAdd.interactable);
+            Tap("decrease");
+            Assert.True(page.uiController.displaAdd.interactable);
+            Tap("add");
+            Assert.True(RunUntil(() => page.uiController.displayStart.interactable, 25));
+            Assert.True(RunUntil(() => Count("lv5/8") == 1, 7));
+            Assert.True(page.selectPage.CheckCompleteAllAnimation());
+            Assert.Equal(6, UnlockManager.instance.GetUnlockMapLevel());
+            Assert.True(Arrive<MapPageManager>(6));
+        }
+    }
+}
