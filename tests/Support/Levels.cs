@@ -31,6 +31,7 @@ namespace GameTests
                     Resources.Register(name, model.gameObject);
                 }
             }
+            Targets.Clear();
             Host.RegisterScene("Level1", Level1);
             Host.RegisterScene("Level2", Level2);
             Host.RegisterScene("Level3", Level3);
@@ -432,6 +433,7 @@ namespace GameTests
                 On(bottle.onHoverCollisionsEvt, p.OnHoverBowl, bottle);
             }
             p.smallBottlesContainer = Ui<RectTransform>("SmallBottles", c, -200, 200, 240, 80);
+            for (int i = 1; i <= 3; i++) Ui<Image>("Small" + i, p.smallBottlesContainer, -160 + 80 * i, 0, 60, 60);
             var ok = Ui<RectTransform>("OK", p.smallBottlesContainer);
             for (int i = 1; i <= 3; i++) Ui<RectTransform>(i.ToString(), ok, -80 + 80 * (i - 1), 0, 30, 30).localScale = Vector3.zero;
             p.mixAnimator = Thing<Animator>("Mixer", c);
