@@ -97,7 +97,7 @@ namespace GameTests
             view.eyebrowIcons = ui.iconBars[1];
             for (int i = 1; i <= 3; i++)
             {
-                Icon("hair_" + i, ui.iconBars[0], 300 - 100 * i, view.ChangeHairColor);
+                Icon("hair_" + i, ui.iconBars[0], 300 - 100 * i, view.ChangeHairColor).GetComponent<ToolIconButton>().isLocked = i == 3;
                 Icon("eyebrow_" + i, ui.iconBars[1], 300 - 100 * i, view.ChangeEyebrow);
                 Icon("blusher_" + i, ui.iconBars[2], 300 - 100 * i, view.ChangeBlusher);
             }
@@ -116,6 +116,7 @@ namespace GameTests
             p.secondContent = Ui<RectTransform>("SecondContent", Ui<RectTransform>("Viewport", p.container, 0, -200, 500, 100));
             p.colorIcons = Bar(p, "Colors", p.ChangeColor, "color_-1", "color_0", "color_3");
             p.eyelashIcons = Bar(p, "Eyelashes", p.ChangeEyeLash, "eyelash_0", "eyelash_2");
+            p.eyelashIcons.Find("eyelash_0").GetComponent<ToolIconButton>().isLocked = true;
             p.tagIcons = Bar(p, "Gems", p.AddDiamod, "gem_0", "gem_1");
             p.shadingTopIcons = Bar(p, "Shadings", p.ChangeShadingTop, "shadingTop_0", "shadingTop_1");
             Tabs(p, p.ShowSecondBar, p.colorIcons, p.eyelashIcons, p.tagIcons, p.shadingTopIcons);
@@ -136,6 +137,7 @@ namespace GameTests
             p.rangeCollider.gameObject.layer = LayerMask.NameToLayer("DecorateRangeLayer");
             p.secondContent = Ui<RectTransform>("SecondContent", Ui<RectTransform>("Viewport", p.container, 0, -200, 500, 100));
             p.color1Icons = Bar(p, "LipColors", p.ChangeLipstickColor, "lip_-1", "lip_0", "lip_2");
+            p.color1Icons.Find("lip_0").GetComponent<ToolIconButton>().isLocked = true;
             p.tagIcons = Bar(p, "LipGems", p.AddDiamod, "lipgem_0", "lipgem_1");
             p.shadingIcons = Bar(p, "LipShadings", p.ChangeLipShading, "lipshading_0", "lipshading_1");
             Tabs(p, p.ShowSecondBar, p.color1Icons, p.tagIcons, p.shadingIcons);
@@ -625,6 +627,10 @@ namespace GameTests
             comb.colliders = new Collider2D[] { hairArea };
             On(comb.onHoverCollisionsEvt, view.OnHoverHairStyleColor, comb);
             Button<int>("BtnHeadwear", first, 0, Slot(2), ui.ShowSecondBarByIdx, 1);
+            var curler = Tool<CollisionTriggerTool>("Curler", first, 0, Slot(3));
+            curler.iapShopType = IapPopUp.IapShopType.Full_Level;
+            curler.lockIcon = Ui<Image>("Lock", curler.transform).gameObject;
+            curler.lockIcon.SetActive(false);
             for (int i = 1; i <= 3; i++)
             {
                 Icon("style_" + i, ui.iconBars[0], 300 - 100 * i, view.OnSelectHairStyle);
