@@ -152,19 +152,16 @@ public class GamePageManager : BasePageManager
 
     public void OnClickMap()
     {
-        AudioManager.Instance.PlaySoundEffect("UI/button_common", 1f, 0f);
         Loading.Create("MapPage");
     }
 
     public void OnClickHome()
     {
-        AudioManager.Instance.PlaySoundEffect("UI/button_common", 1f, 0f);
         Loading.Create("HomePage");
     }
 
     public void OnClickStore()
     {
-        AudioManager.Instance.PlaySoundEffect("UI/button_common", 1f, 0f);
         IapPopUp.ShowShop(IapPopUp.IapShopType.Full_Version);
     }
 }

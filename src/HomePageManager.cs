@@ -16,7 +16,6 @@ public class HomePageManager : GamePageManager
 
     public void OnClickPlay()
     {
-        AudioManager.Instance.PlaySoundEffect("UI/button_common", 1f, 0f);
         if (UnlockManager.instance.IsNewGame())
         {
             Loading.Create("StoryPage");
