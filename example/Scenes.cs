@@ -15,6 +15,9 @@ public static class Scenes
 
     public static readonly Dictionary<string, GameObject> Targets = new Dictionary<string, GameObject>();
 
+    /// <summary>Told the name of each of the three scenes as it is built.</summary>
+    public static System.Action<string> Loaded;
+
     /// <summary>Screen, main camera, streaming assets, progress file, the sounds and popups as engine assets, the three scenes.</summary>
     public static void Setup(string streamingAssets, string progressFile)
     {
@@ -141,6 +144,7 @@ public static class Scenes
     static void Home()
     {
         Targets.Clear();
+        Loaded?.Invoke("HomePage");
         var page = new GameObject("HomePage").AddComponent<HomePageManager>();
         var canvas = Canvas("Canvas");
         Targets["play"] = Button("BtnPlay", canvas, 0, -200, page.OnClickPlay).gameObject;
@@ -149,6 +153,7 @@ public static class Scenes
     static void Story()
     {
         Targets.Clear();
+        Loaded?.Invoke("StoryPage");
         var page = new GameObject("StoryPage").AddComponent<StoryPageManager>();
         var canvas = Canvas("Canvas");
         page.bgArray = new GameObject[3];
@@ -174,6 +179,7 @@ public static class Scenes
     static void Map()
     {
         Targets.Clear();
+        Loaded?.Invoke("MapPage");
         var page = new GameObject("MapPage").AddComponent<MapPageManager>();
         page.gameObject.AddComponent<SpriteLayerInputManager>().rayCastMask = 1 << 9;
         var view = page.viewController = Thing<MapPageViewController>("View", null);
