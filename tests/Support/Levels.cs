@@ -106,14 +106,10 @@ namespace GameTests
         static void EyeShadowPopup()
         {
             var p = Popup<MakeupEyeShadowPopupController>("MakeupEyeShadowPopUp");
-            p.eyeContainer = Thing<Transform>("EyeContainer", World("World", p.container), 0, 0.5f);
-            Thing<Transform>("Diamods", p.eyeContainer);
+            p.eyeContainer = Decorated(p, "Eye", 2, 1, out p.rangeCollider, out p.secondContent);
             p.eyePaint = Painter("EyePaint", p.eyeContainer, 0, 0, 200, 100);
             p.eyelash = Thing<SpriteRenderer>("Eyelash", p.eyeContainer);
             p.shadingTop = Thing<SpriteRenderer>("ShadingTop", p.eyeContainer);
-            p.rangeCollider = Box("EyeRange", p.eyeContainer, 0, 0, 2, 1);
-            p.rangeCollider.gameObject.layer = LayerMask.NameToLayer("DecorateRangeLayer");
-            p.secondContent = Ui<RectTransform>("SecondContent", Ui<RectTransform>("Viewport", p.container, 0, -200, 500, 100));
             p.colorIcons = Bar(p, "Colors", p.ChangeColor, "color_-1", "color_0", "color_3");
             p.eyelashIcons = Bar(p, "Eyelashes", p.ChangeEyeLash, "eyelash_0", "eyelash_2");
             p.eyelashIcons.Find("eyelash_0").GetComponent<ToolIconButton>().isLocked = true;
@@ -128,14 +124,10 @@ namespace GameTests
         static void MouthPopup()
         {
             var p = Popup<MakeupLisptickPopupController>("MakeupMouthPopup");
-            p.mouthContainer = Thing<Transform>("MouthContainer", World("World", p.container), 0, 0.5f);
-            Thing<Transform>("Diamods", p.mouthContainer);
+            p.mouthContainer = Decorated(p, "Mouth", 2.4f, 1.2f, out p.rangeCollider, out p.secondContent);
             p.lisptickPaint = Painter("LipPaint", p.mouthContainer, 0, 0, 200, 100);
             p.mouthlight = Thing<SpriteRenderer>("MouthLight", p.mouthContainer);
             p.shading = Thing<SpriteRenderer>("Shading", p.mouthContainer);
-            p.rangeCollider = Box("MouthRange", p.mouthContainer, 0, 0, 2.4f, 1.2f);
-            p.rangeCollider.gameObject.layer = LayerMask.NameToLayer("DecorateRangeLayer");
-            p.secondContent = Ui<RectTransform>("SecondContent", Ui<RectTransform>("Viewport", p.container, 0, -200, 500, 100));
             p.color1Icons = Bar(p, "LipColors", p.ChangeLipstickColor, "lip_-1", "lip_0", "lip_2");
             p.color1Icons.Find("lip_0").GetComponent<ToolIconButton>().isLocked = true;
             p.tagIcons = Bar(p, "LipGems", p.AddDiamod, "lipgem_0", "lipgem_1");
@@ -144,6 +136,20 @@ namespace GameTests
             p.closeBtn = CloseButton(p);
             p.particle = Particle("Particle", p.container);
             p.handTip = HandTip(p.container);
+        }
+
+        /// <summary>
+        /// What a decorating popup holds: the decorated object in world units with its gem holder
+        /// and the range the gems must stay in, and the viewport of its icon bars.
+        /// </summary>
+        static Transform Decorated(BasePopUp p, string name, float w, float h, out Collider2D range, out RectTransform secondContent)
+        {
+            var decorated = Thing<Transform>(name + "Container", World("World", p.container), 0, 0.5f);
+            Thing<Transform>("Diamods", decorated);
+            range = Box(name + "Range", decorated, 0, 0, w, h);
+            range.gameObject.layer = LayerMask.NameToLayer("DecorateRangeLayer");
+            secondContent = Ui<RectTransform>("SecondContent", Ui<RectTransform>("Viewport", p.container, 0, -200, 500, 100));
+            return decorated;
         }
 
         static void Tabs(BasePopUp p, UnityAction<RectTransform> show, params RectTransform[] bars)
@@ -277,13 +283,10 @@ namespace GameTests
         static void CakePopup()
         {
             var p = Popup<CakePopupController>("CakePopUp");
-            p.cakecontainer = Thing<Transform>("CakeContainer", World("World", p.container), 0, 0.5f);
+            p.cakecontainer = Decorated(p, "Cake", 3, 1, out p.rangeCollider, out p.secondContent);
+            p.diamodContainer = p.cakecontainer.Find("Diamods");
             p.cream = Thing<SpriteRenderer>("Cream", p.cakecontainer);
             p.pattern = Thing<SpriteRenderer>("Pattern", p.cakecontainer);
-            p.diamodContainer = Thing<Transform>("Diamods", p.cakecontainer);
-            p.rangeCollider = Box("CakeRange", p.cakecontainer, 0, 0, 3, 1);
-            p.rangeCollider.gameObject.layer = LayerMask.NameToLayer("DecorateRangeLayer");
-            p.secondContent = Ui<RectTransform>("SecondContent", Ui<RectTransform>("Viewport", p.container, 0, -200, 500, 100));
             p.creamIcons = Bar(p, "Creams", p.ChangeCream, "cream_1", "cream_2");
             p.patternIcons = Bar(p, "Patterns", p.ChangePattern, "pattern_1", "pattern_2");
             p.decorationIcons = Bar(p, "CakeGems", p.AddDiamod, "cakegem_1", "cakegem_2");
