@@ -35,7 +35,6 @@ namespace UnityEngine
 
         /// <summary>Takes effect at the end of the current frame, as in the engine.</summary>
         public static void Destroy(Object obj) { if (obj) Host.QueueDestroy(obj); }
-        public static void Destroy(Object obj, float t) { if (obj) Host.QueueDestroy(obj); }
         public static void DestroyImmediate(Object obj) { if (obj) Host.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { if (obj) Host.DestroyNow(obj); }
         public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original);
@@ -180,17 +179,15 @@ namespace UnityEngine
 
         public static void print(object message) => Debug.Log(message);
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
 
         public Coroutine StartCoroutine(string methodName)
         {
             var m = Host.FindMethod(GetType(), methodName, 0);
             if (m == null) { Debug.LogError($"Coroutine '{methodName}' couldn't be started!"); return null; }
-            return Host.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
+            return Host.StartCoroutine(this, (IEnumerator)m.Invoke(this, null));
         }
 
-        public void StopCoroutine(string methodName) => Host.StopCoroutines(this, c => c.m_MethodName == methodName);
-        public void StopCoroutine(Coroutine routine) => Host.StopCoroutines(this, c => c == routine);
         public void StopAllCoroutines() => Host.StopCoroutines(this, c => true);
 
         public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time, -1);
@@ -209,7 +206,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-        internal string m_MethodName;
         internal bool m_Done;
         internal YieldInstruction m_Wait;
         internal int m_WaitFrame;

@@ -31,7 +31,6 @@ namespace UnityEngine
         public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
         public void SetPixels32(Color32[] colors) => m_Pixels = (Color32[])colors.Clone();
         public Color GetPixel(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
         public void Apply() { }
     }
 
@@ -40,11 +39,10 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect textureRect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
         public bool packed => false;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight) =>
-            new Sprite { texture = texture, textureRect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            new Sprite { texture = texture, textureRect = rect, pivot = pivot };
     }
 
     public sealed class Shader : Object
@@ -67,7 +65,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) => m_Floats[name] = value;
-        public float GetFloat(string name) => m_Floats.TryGetValue(name, out var v) ? v : 0;
     }
 
     public class Renderer : Component
@@ -110,8 +107,6 @@ namespace UnityEngine
         public bool orthographic = true;
 
         public static Camera main => Host.AllLive().OfType<Camera>().FirstOrDefault(c => c.enabled);
-
-        public float aspect => (float)Screen.width / Screen.height;
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
