@@ -78,10 +78,17 @@ namespace GameTests
             Tap("TabCakeGems");
             Host.Run(1.2f);
             Tap("cakegem_1");
+            Tap("cakegem_2");
+            var cake = Find<CakePopupController>();
+            var outside = cake.diamodContainer.GetChild(1).gameObject;
+            DragPath(5, outside.transform.position, cake.rangeCollider.transform.position + new Vector3(0, 1));
+            Host.Run(0.6f);
+            Assert.False(outside);
             Tap("BtnClose");
             Host.Run(0.5f);
             Assert.True(page.STEP_5);
-            Assert.Equal(3, view.cakecontainer.GetChild(0).childCount - 1);
+            Assert.Equal(1, cake.diamodContainer.childCount);
+            Assert.Same(view.cakecontainer, cake.cakecontainer.parent);
             Assert.True(RunUntil(() => Count("lv2/7") == 1, 4));
             Assert.True(Arrive<MapPageManager>(12));
             Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());

@@ -50,6 +50,7 @@ namespace GameTests
                 Host.Run(4.2f);
                 Assert.True(page.selectPage.gameObject.activeSelf);
                 Assert.Equal(Vector3.one, page.selectPage.okIcons[index - 1].localScale);
+                Assert.Equal(Vector3.one, page.tipBoard.okIcons[(index - 1) % 3].localScale);
             }
             Assert.Equal(1, Count("lv5/6"));
 

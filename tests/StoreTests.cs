@@ -169,6 +169,7 @@ namespace GameTests
             Restart();
             Enter<MapPageManager>("MapPage");
             Assert.False(Named("shop").activeSelf);
+            Assert.All(Enumerable.Range(1, 7), i => Assert.True(Named("L" + i).GetComponent<Collider2D>().enabled));
         }
 
         [Fact]

@@ -571,7 +571,11 @@ namespace GameTests
             tip.bgContainer = Ui<RectTransform>("Bg", tip.transform);
             for (int i = 1; i <= 3; i++) Ui<RectTransform>("Page" + i, tip.bgContainer);
             tip.okIcons = new RectTransform[3];
-            for (int i = 0; i < 3; i++) tip.okIcons[i] = Ui<RectTransform>("Ok" + i, tip.transform, -80 + 80 * i, 0, 30, 30);
+            for (int i = 0; i < 3; i++)
+            {
+                tip.okIcons[i] = Ui<RectTransform>("Ok" + i, tip.transform, -80 + 80 * i, 0, 30, 30);
+                tip.okIcons[i].localScale = Vector3.zero;
+            }
         }
 
         // ---- Level 6: hair salon ----
