@@ -9,7 +9,6 @@ namespace GameTests
         [Fact]
         public void TheBoxTakesTheAskedGoodsThenTheFurnitureEndsTheLevelAndStaysChosen()
         {
-            foreach (var piece in new[] { "sofa", "window", "wall", "rug" }) Png($"bedroom/{piece}/2.png", 64, 64);
             Play(4);
             var page = BedroomPageManager.Instance;
             var box = page.viewController.m_box;
@@ -49,7 +48,7 @@ namespace GameTests
                 Host.Run(1.5f);
                 Assert.Equal(Vector3.one, ok[i].localScale);
             }
-            Assert.Equal(64, page.viewController.bedroom.sofa.sprite.texture.width);
+            Assert.Equal("bedroom/sofa/2.png", page.viewController.bedroom.sofa.sprite.texture.name);
             Assert.True(Arrive<MapPageManager>(4));
 
             Play(4);

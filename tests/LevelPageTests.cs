@@ -19,13 +19,11 @@ namespace GameTests
         public void ALevelOpensWithItsStoryboardThenItsGame(int level, float boardTime, string firstSound)
         {
             UnlockManager.instance.SetMapLevel(7);
-            Png($"storyboard/{level}.png", 640, 480);
-            Png("makeup/rang_fa/mo_ren.png", 100, 100);
             Enter<GamePageManager>("Level" + level);
             var board = Find<StoryBoardPopup>();
             Assert.NotNull(board);
             Host.Run(0.1f);
-            Assert.Equal(640, board.board.sprite.texture.width);
+            Assert.Equal($"storyboard/{level}.png", board.board.sprite.texture.name);
             Assert.Equal(1, Count("story/" + level));
             Host.Run(boardTime - 0.3f);
             Assert.NotNull(Find<StoryBoardPopup>());
@@ -33,13 +31,14 @@ namespace GameTests
             Assert.True(RunUntil(() => Find<StoryBoardPopup>() == null, 1));
             Assert.True(RunUntil(() => Count(firstSound) > 0, 2));
             if (level == 1)
-                Assert.Equal(100, MakeupPageManager.Instance.viewController.hairColor.sourceTexture.width);
+                Assert.Same(BasePageManager.loadedTexture2D["makeup/rang_fa/mo_ren.png"], MakeupPageManager.Instance.viewController.hairColor.sourceTexture);
         }
 
         [Fact]
         public void AMissingStoryboardImageLeavesTheBoardBlankAndTheLevelGoesOn()
         {
             UnlockManager.instance.SetMapLevel(5);
+            Application.streamingAssetsPath = Dir;
             Enter<SportPageManager>("Level5");
             var board = Find<StoryBoardPopup>();
             Host.Run(0.1f);
@@ -74,7 +73,6 @@ namespace GameTests
         public void ALevelWithAllItsStepsDoneOpensTheNextOnTheMap(int level, float finishTime)
         {
             UnlockManager.instance.SetMapLevel(level);
-            Png("makeup/rang_fa/mo_ren.png");
             Enter<GamePageManager>("Level" + level);
             var page = GamePageManager.gamePageInstance;
             Complete(level);
@@ -105,22 +103,20 @@ namespace GameTests
         {
             ModelController.recordId["hairstyle"] = 2;
             ModelController.recordId["haircolor"] = 3;
+            ModelController.recordId["shoe"] = 0;
             UnlockManager.instance.SetMapLevel(7);
-            Png("hairdesign/shair/2/3.png");
-            foreach (var part in new[] { "top_0", "top_l_1", "top_l_2", "top_r_1", "top_r_2" }) Png($"dressup/top/{part}/2.png");
-            Png("dressup/bottom/k/k2.png");
             Enter<DressPageManager>("Level7");
             Assert.True(RunUntil(() => Scenes.Targets["top_2"].activeInHierarchy, 6));
             Host.Run(0.5f);
             Assert.Equal("hairdesign/shair/2/3.png", Slot("g_hair").texture.name);
+            var blank = DressPageManager.Instance.modelController.transparentSprite.texture;
+            Assert.Same(blank, Slot("g_shoes_l").texture);
 
             foreach (var icon in new[] { "top_2", "pant_2", "coat_1", "shoe_2", "bracelet_1" }) Tap(icon);
             Host.Run(0.2f);
             Assert.Equal("dressup/top/top_r_2/2.png", Slot("g_top_r_2").texture.name);
-            Assert.Equal("dressup/bottom/k/k2.png", Slot("g_kuzi").texture.name);
-            var blank = DressPageManager.Instance.modelController.transparentSprite.texture;
-            Assert.Same(blank, Slot("g_dress").texture);
-            Assert.Same(blank, Slot("g_coat_0").texture);
+            Assert.Equal("dressup/bottom/d/d2.png", Slot("g_dress").texture.name);
+            Assert.Equal("dressup/coat/coat_0/1.png", Slot("g_coat_0").texture.name);
             Assert.Equal(new[] { 2, 2, 1, 2, 1 }, new[] { "jacket", "pant", "coat", "shoe", "bracelet" }.Select(k => ModelController.recordId[k]));
 
             Tap("done");

@@ -9,9 +9,6 @@ namespace GameTests
         [Fact]
         public void TheFiveMakeupStepsEndTheLevel()
         {
-            Png("makeup/rang_fa/mo_ren.png");
-            Png("makeup/eyebrow/4.png", 100, 30);
-            Png("makeup/rang_fa/2.png");
             Play(1);
             var page = MakeupPageManager.Instance;
             var view = page.viewController;
@@ -27,7 +24,7 @@ namespace GameTests
             Host.Run(1.5f);
             Assert.Equal(Vector3.one, ok[0].localScale);
 
-            Scribble("BrowTool", Pos("Brows"), 1, 0.3f);
+            Scribble("BrowTool", Pos("Brows"), 1, 1);
             Host.Run(2.5f);
             Assert.False(view.eyebrowTool.drager.enabled);
             Tap("eyebrow_2");

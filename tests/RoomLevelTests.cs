@@ -9,8 +9,6 @@ namespace GameTests
         [Fact]
         public void TheDateRoomStepsEndWithTheTalkAndTheMap()
         {
-            Png("room/desk/2.png");
-            Png("room/flower/2.png", 32, 32);
             Play(2);
             var page = RoomPageManager.Instance;
             var view = page.viewController;
@@ -28,7 +26,7 @@ namespace GameTests
             Host.Run(2.5f);
             Tap("flower_2");
             Host.Run(1);
-            Assert.Equal(32, view.flower.sprite.texture.width);
+            Assert.Equal("room/flower/2.png", view.flower.sprite.texture.name);
             Tap("back");
             Host.Run(1.5f);
             Assert.Equal(Vector3.one, ok[1].localScale);

@@ -8,7 +8,6 @@ namespace GameTests
         [Fact]
         public void TheSpaStepsFollowThePhoneStoryAndEndTheLevel()
         {
-            Png("spa/hair/zl_hair2.png");
             Play(3);
             var page = SpaPageManager.Instance;
             var view = page.viewController;

@@ -26,7 +26,6 @@ namespace GameTests
         [InlineData(7, "store")]
         public void EveryStoreButtonOpensTheShopWhereAnUnpaidPurchaseChangesNothing(int level, string button)
         {
-            Png("makeup/rang_fa/mo_ren.png");
             if (level == 0) Enter<MapPageManager>("MapPage"); else Play(level);
             Tap(button);
             Host.Run(0.5f);
@@ -82,7 +81,6 @@ namespace GameTests
         [Fact]
         public void BoughtContentUnlocksTheIconsOfThePageAndTheOpenPopupAndStaysBought()
         {
-            Png("makeup/rang_fa/mo_ren.png");
             Play(1);
             var page = MakeupPageManager.Instance;
             var hair3 = Named("hair_3").GetComponent<ToolIconButton>();
@@ -176,7 +174,6 @@ namespace GameTests
         public void ALevelNotReachedOpensTheShopAndStartsOnceTheLevelsAreBought()
         {
             UnlockManager.instance.SetMapLevel(2);
-            Png("storyboard/4.png");
             Enter<BedroomPageManager>("Level4");
             Host.Run(0.5f);
             Assert.Equal(IapPopUp.IapShopType.Full_Level, IapPopUp.Instance.shopType);

@@ -12,18 +12,23 @@ using Object = UnityEngine.Object;
 namespace GameTests
 {
     /// <summary>
-    /// Each test starts the program afresh in the stand-in engine: a new progress file and
-    /// streaming-assets folder, a main camera, a clip for any sound, the game's statics back to
-    /// their first values. A test fails if the engine logged an error.
+    /// Each test starts the program afresh in the stand-in engine: a new progress file, the
+    /// shipped streaming-assets folder, a main camera, a clip for any sound, the game's statics
+    /// back to their first values. A test fails if the engine logged an error.
     /// </summary>
     public abstract class GameTest : IDisposable
     {
+        /// <summary>The repository's StreamingAssets folder: the blank art the game ships.</summary>
+        public static readonly string Shipped = FindShipped(AppContext.BaseDirectory);
+
         protected readonly string Dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
-        protected string Assets => Path.Combine(Dir, "StreamingAssets");
+
+        static string FindShipped(string dir) =>
+            Directory.Exists(Path.Combine(dir, "StreamingAssets")) && File.Exists(Path.Combine(dir, "README.md")) ? Path.Combine(dir, "StreamingAssets") : FindShipped(Path.GetDirectoryName(dir));
 
         protected GameTest()
         {
-            Directory.CreateDirectory(Assets);
+            Directory.CreateDirectory(Dir);
             AppStore.Store.Reset();
             Restart();
         }
@@ -32,7 +37,7 @@ namespace GameTests
         protected void Restart()
         {
             Host.Reset();
-            Scenes.Setup(Assets, Path.Combine(Dir, "prefs.txt"));
+            Scenes.Setup(Shipped, Path.Combine(Dir, "prefs.txt"));
             Levels.Register();
             ResetStatics();
         }
@@ -52,17 +57,6 @@ namespace GameTests
                 il.Emit(OpCodes.Ret);
                 rerun.Invoke(null, null);
             }
-        }
-
-        /// <summary>A placeholder PNG (only its header: the stand-in reads no pixels) under the streaming assets.</summary>
-        protected void Png(string path, int width = 4, int height = 4)
-        {
-            var file = Path.Combine(Assets, path);
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            var b = new byte[33];
-            new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(b, 0);
-            for (int i = 0; i < 4; i++) { b[16 + i] = (byte)(width >> (24 - 8 * i)); b[20 + i] = (byte)(height >> (24 - 8 * i)); }
-            File.WriteAllBytes(file, b);
         }
 
         protected static T Add<T>(string name, Transform parent = null) where T : Component
@@ -146,7 +140,6 @@ namespace GameTests
         protected void Play(int level)
         {
             UnlockManager.instance.SetMapLevel(level);
-            Png($"storyboard/{level}.png");
             Enter<GamePageManager>("Level" + level);
             Assert.True(RunUntil(() => Find<StoryBoardPopup>() == null, 8));
             Host.Run(2.5f);
