@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -6,8 +7,9 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Does the engine's part: sets up the stand-in, loads HomePage with the game's own classes and
-/// runs the player loop, tapping what each argument names (play, skip, L1..L7, home, shop). It
-/// prints each scene it loads, each sound that plays and the progress it saves.
+/// runs the player loop. Each argument is a tap on what the scene names so (play, skip, L1..L7,
+/// home, shop, a level's tools and icons), or A:B, a drag from A that rubs over B. It prints each
+/// scene it loads, each sound that plays and the progress it saves.
 /// Usage: Example [--progress FILE] [--assets DIR] word...
 /// </summary>
 public static class Program
@@ -25,11 +27,6 @@ public static class Program
 
         Scenes.Setup(Path.GetFullPath(assets), Path.GetFullPath(progress));
         Scenes.Loaded = scene => Console.WriteLine("scene: " + scene);
-        for (int lv = 1; lv <= 7; lv++)
-        {
-            string level = "Level" + lv;
-            Host.RegisterScene(level, () => Console.WriteLine($"scene: {level} reached (the example does not build the levels)"));
-        }
         Host.OnSound = clip => Console.WriteLine("  sound: " + clip);
         Host.Log = (kind, text) => { if (kind != "log") Console.WriteLine($"  {kind}: {text}"); };
 
@@ -40,16 +37,67 @@ public static class Program
             Console.WriteLine("> " + word);
             var saved = Saved(progress);
             int sounds = Host.Played.Count;
-            if (Scenes.Targets.TryGetValue(word, out var target) && target)
+            var named = word.Split(':').Select(Scenes.Named).ToArray();
+            bool held = named.Length <= 2 && named.All(go => go);
+            if (held)
             {
-                Host.Click(target);
-                Host.Run(4);
+                if (named.Length == 1) Host.Click(named[0]);
+                else
+                {
+                    var size = Extent(named[1]);
+                    Scribble(named[0].transform.position, named[1].transform.position, size.x, size.y);
+                }
+                Settle();
             }
             var now = Saved(progress);
             foreach (var line in now.Except(saved)) Console.WriteLine("  progress: " + line);
-            if (Host.Played.Count == sounds && now.SequenceEqual(saved))
+            // A drag may be silent, as painting is; a tap that nothing answers is not open.
+            if (!held || named.Length == 1 && Host.Played.Count == sounds && now.SequenceEqual(saved))
                 Console.WriteLine($"  nothing happens: '{word}' is not open here");
         }
+    }
+
+    /// <summary>Four seconds, or while a loading screen or a level's storyboard holds the player, four more after it.</summary>
+    static void Settle()
+    {
+        Host.Run(4);
+        if (!Waiting()) return;
+        while (Waiting()) Host.Frame();
+        Host.Run(4);
+    }
+
+    static bool Waiting() => Loading.isLoading || UnityEngine.Object.FindObjectOfType<StoryBoardPopup>();
+
+    /// <summary>What b covers in world units: its box collider, its painter's canvas, else its UI rect.</summary>
+    static Vector3 Extent(GameObject b)
+    {
+        var box = b.GetComponent<BoxCollider2D>();
+        var painter = b.GetComponent<RenderTexturePainter>();
+        Vector3 size = box ? box.size : painter ? new Vector3(painter.canvasWidth, painter.canvasHeight) * (1 / painter.pixelsPerUnit)
+            : b.transform is RectTransform rect ? rect.sizeDelta : Vector3.one;
+        return Vector3.Scale(size, b.transform.lossyScale);
+    }
+
+    /// <summary>Presses at the first world point, passes through the others (steps frames each leg), releases.</summary>
+    public static void DragPath(int steps, params Vector3[] points)
+    {
+        Host.PointerDown(Host.ScreenPoint(points[0]));
+        for (int i = 1; i < points.Length; i++)
+            for (int s = 1; s <= steps; s++)
+                Host.PointerMove(Host.ScreenPoint(Vector3.Lerp(points[i - 1], points[i], (float)s / steps)));
+        Host.PointerUp();
+    }
+
+    /// <summary>Presses at from, moves to and fro over a w by h area around center, rows 0.2 apart, then lets go.</summary>
+    public static void Scribble(Vector3 from, Vector3 center, float w, float h)
+    {
+        var points = new List<Vector3> { from };
+        for (float y = -h / 2; y <= h / 2 + 0.01f; y += 0.2f)
+        {
+            points.Add(center + new Vector3(-w / 2, y));
+            points.Add(center + new Vector3(w / 2, y));
+        }
+        DragPath(10, points.ToArray());
     }
 
     static string[] Saved(string file) => File.Exists(file) ? File.ReadAllLines(file) : new string[0];

@@ -6,7 +6,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The engine's part that the scene files would do: the stand-in's setup, the popup prefabs, and
 /// what the HomePage, StoryPage and MapPage scenes hold (only the objects their classes look up or
-/// are handed). Targets names what a player can tap in the scene built last.
+/// are handed); Levels builds the seven level scenes. Targets names what a player can tap or drag
+/// in the scene built last.
 /// </summary>
 public static class Scenes
 {
@@ -15,10 +16,10 @@ public static class Scenes
 
     public static readonly Dictionary<string, GameObject> Targets = new Dictionary<string, GameObject>();
 
-    /// <summary>Told the name of each of the three scenes as it is built.</summary>
+    /// <summary>Told the name of each scene as it is built.</summary>
     public static System.Action<string> Loaded;
 
-    /// <summary>Screen, main camera, streaming assets, progress file, the sounds and popups as engine assets, the three scenes.</summary>
+    /// <summary>Screen, main camera, streaming assets, progress file, the sounds and popups as engine assets, the scenes.</summary>
     public static void Setup(string streamingAssets, string progressFile)
     {
         Screen.SetResolution(1024, 768, true);
@@ -38,7 +39,12 @@ public static class Scenes
         Host.RegisterScene("HomePage", Home);
         Host.RegisterScene("StoryPage", Story);
         Host.RegisterScene("MapPage", Map);
+        Levels.Register();
     }
+
+    /// <summary>What the scene names so, else the live object of that name (in an open popup, say); null when neither is there.</summary>
+    public static GameObject Named(string name) =>
+        Targets.TryGetValue(name, out var go) && go ? go : System.Array.Find(Object.FindObjectsOfType<Transform>(), t => t.name == name)?.gameObject;
 
     // ---- building blocks ----
 

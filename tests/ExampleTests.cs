@@ -12,28 +12,53 @@ namespace GameTests
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Example.dll"));
             start.ArgumentList.Add("--progress");
-            start.ArgumentList.Add(Path.Combine(Dir, "progress.txt"));
+            start.ArgumentList.Add(Path.Combine(Dir, "prefs.txt"));
+            start.ArgumentList.Add("--assets");
+            start.ArgumentList.Add(Shipped);
             foreach (var word in words) start.ArgumentList.Add(word);
             using var run = Process.Start(start);
             string output = run.StandardOutput.ReadToEnd();
             run.WaitForExit();
             Assert.Equal(0, run.ExitCode);
+            Assert.DoesNotContain("error:", output);
+            Assert.DoesNotContain("exception:", output);
             return output;
         }
 
+        /// <summary>Each line is printed, after the one before it.</summary>
+        static void InOrder(string output, params string[] lines)
+        {
+            int at = 0;
+            foreach (var line in lines)
+            {
+                int found = output.IndexOf(line, at, StringComparison.Ordinal);
+                Assert.True(found >= 0, $"'{line}' is not printed after position {at}:\n{output}");
+                at = found + line.Length;
+            }
+        }
+
         [Fact]
-        public void TheExampleStartsANewGameThroughTheStoryThenASecondRunGoesStraightToTheMap()
+        public void TheExampleStartsANewGameThroughTheStoryThenASecondRunEntersEachReachedLevelFromTheMap()
         {
             var first = RunExample("play", "skip", "skip", "skip", "L3", "L1");
-            Assert.True(first.IndexOf("scene: StoryPage") < first.IndexOf("sound: story/3"));
-            Assert.True(first.IndexOf("sound: story/3") < first.IndexOf("scene: MapPage"));
-            Assert.Contains("nothing happens: 'L3'", first);
-            Assert.Contains("scene: Level1 reached", first);
-            Assert.Contains("progress: CurrentLv=1", first);
+            InOrder(first, "scene: StoryPage", "sound: story/3", "scene: MapPage", "nothing happens: 'L3'", "scene: Level1", "progress: CurrentLv=1");
 
-            var second = RunExample("play");
-            Assert.Contains("scene: MapPage", second);
+            Restart();
+            UnlockManager.instance.SetMapLevel(7);
+            var second = RunExample("play", "L1", "BtnMap", "L2", "BtnMap", "L3", "BtnMap", "L4", "BtnMap", "L5", "BtnMap", "L6", "BtnMap", "L7");
             Assert.DoesNotContain("StoryPage", second);
+            for (int level = 1; level <= 7; level++)
+                InOrder(second, "scene: MapPage", "> L" + level, "scene: Level" + level, "sound: story/" + level);
+        }
+
+        [Fact]
+        public void TheReadmeLevelLinePlaysLevelOneThroughItsStepsAndOpensLevelTwo()
+        {
+            var run = RunExample("play", "skip", "skip", "skip", "L1", "HairTool:Hair", "hair_2", "back", "BrowTool:Brows", "eyebrow_2", "back",
+                "EyeShadowTool:EyeZone", "color_3", "EyePaint:EyePaint", "BtnClose", "BtnBlusher", "blusher_2", "back",
+                "LipTool:MouthZone", "LipPaint:LipPaint", "BtnClose");
+            Assert.DoesNotContain("nothing happens", run);
+            InOrder(run, "scene: Level1", "sound: lv1/5", "scene: MapPage", "progress: UnlockMapLevel=2");
         }
     }
 }

@@ -38,7 +38,6 @@ namespace GameTests
         {
             Host.Reset();
             Scenes.Setup(Shipped, Path.Combine(Dir, "prefs.txt"));
-            Levels.Register();
             ResetStatics();
         }
 
@@ -75,9 +74,7 @@ namespace GameTests
             Host.Frame();
         }
 
-        /// <summary>What the scene names so, else the live object of that name (in an open popup, say).</summary>
-        protected static GameObject Named(string name) =>
-            Scenes.Targets.TryGetValue(name, out var go) && go ? go : System.Array.Find(Object.FindObjectsOfType<Transform>(), t => t.name == name).gameObject;
+        protected static GameObject Named(string name) => Scenes.Named(name);
 
         protected static void Tap(string target) => Host.Click(Named(target));
 
@@ -111,30 +108,12 @@ namespace GameTests
 
         protected static Vector3 Pos(string target) => Named(target).transform.position;
 
-        /// <summary>Presses at the first world point, passes through the others (steps frames each leg), releases.</summary>
-        protected static void DragPath(int steps, params Vector3[] points)
-        {
-            Host.PointerDown(Host.ScreenPoint(points[0]));
-            for (int i = 1; i < points.Length; i++)
-                for (int s = 1; s <= steps; s++)
-                    Host.PointerMove(Host.ScreenPoint(Vector3.Lerp(points[i - 1], points[i], (float)s / steps)));
-            Host.PointerUp();
-        }
+        protected static void DragPath(int steps, params Vector3[] points) => Program.DragPath(steps, points);
 
         /// <summary>Drags a tool there and lets go.</summary>
         protected static void DragTo(string tool, Vector3 world, int steps = 10) => DragPath(steps, Pos(tool), world);
 
-        /// <summary>Drags a tool to and fro over a w by h area, rows 0.2 apart, then lets go.</summary>
-        protected static void Scribble(string tool, Vector3 center, float w, float h)
-        {
-            var points = new System.Collections.Generic.List<Vector3> { Pos(tool) };
-            for (float y = -h / 2; y <= h / 2 + 0.01f; y += 0.2f)
-            {
-                points.Add(center + new Vector3(-w / 2, y));
-                points.Add(center + new Vector3(w / 2, y));
-            }
-            DragPath(10, points.ToArray());
-        }
+        protected static void Scribble(string tool, Vector3 center, float w, float h) => Program.Scribble(Pos(tool), center, w, h);
 
         /// <summary>Opens a level from a map that reached it, and waits through its storyboard and menu.</summary>
         protected void Play(int level)
