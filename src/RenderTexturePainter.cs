@@ -15,7 +15,8 @@ public class RenderTexturePainter : MonoBehaviour
         DrawColorfulLine
     }
 
-    public Texture2D sourceTexture;
+    [SerializeField]
+    private Texture2D m_SourceTexture;
     public Texture2D maskTexture;
     public PaintType paintType;
     public Color penColor = Color.white;
@@ -39,6 +40,13 @@ public class RenderTexturePainter : MonoBehaviour
     private Vector2 m_LastPoint;
     private bool m_HasLastPoint;
     private float m_Hue;
+
+    /// <summary>What a Scribble reveals; a new one shows at once in what is already painted.</summary>
+    public Texture2D sourceTexture
+    {
+        get { return m_SourceTexture; }
+        set { ChangeTexture(value); }
+    }
 
     public int paintedCount
     {
@@ -114,7 +122,7 @@ public class RenderTexturePainter : MonoBehaviour
     /// <summary>The painted part now shows the new texture.</summary>
     public void ChangeTexture(Texture2D texture)
     {
-        sourceTexture = texture;
+        m_SourceTexture = texture;
         if (m_Pixels == null)
         {
             return;

@@ -87,5 +87,22 @@ namespace GameTests
             Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
             Assert.True(Arrive<MapPageManager>(5));
         }
+
+        [Fact]
+        public void APickedHairColourShowsInTheHairAlreadyPainted()
+        {
+            Play(1);
+            var hair = MakeupPageManager.Instance.viewController.hairColor;
+            var red = new Color32[hair.sourceTexture.width * hair.sourceTexture.height];
+            System.Array.Fill(red, new Color32(255, 0, 0, 255));
+            hair.sourceTexture.SetPixels32(red);
+            Scribble("HairTool", Pos("Hair"), 1, 1);
+            Host.Run(2.5f);
+            var canvas = (Texture2D)hair.canvasMat.mainTexture;
+            Assert.Contains(canvas.GetPixels32(), c => c.r == 255);
+            Tap("hair_2");
+            Host.Run(0.2f);
+            Assert.DoesNotContain(canvas.GetPixels32(), c => c.r == 255);
+        }
     }
 }
