@@ -260,6 +260,11 @@ public class SpaViewController : BaseView
             // failed attempt leaves the spot in place.
             DestroyImmediate(anceTool.currentCollider.gameObject);
         }
+        else if (anceTool.currentCollider)
+        {
+            // A spot kept after a failed attempt takes the hand tool again.
+            anceTool.currentCollider.enabled = true;
+        }
         // This runs on every call, so once the container is empty every later call sets the step
         // and marks it again.
         if (anceContainer.childCount == 0)

@@ -87,5 +87,27 @@ namespace GameTests
             Assert.Equal(4, UnlockManager.instance.GetUnlockMapLevel());
             Assert.True(Arrive<MapPageManager>(5));
         }
+
+        [Fact]
+        public void AnAcneSpotGivenUpOnceCanBeSqueezedAfterwards()
+        {
+            Play(3);
+            var view = SpaPageManager.Instance.viewController;
+            Assert.True(RunUntil(() => view.gameObject.activeSelf, 25));
+            Host.Run(4);
+            DragTo("HandTool", Pos("Spot1"));
+            Host.Run(1);
+            Tap("BtnGiveUp");
+            Host.Run(1.5f);
+            Assert.Null(Find<AncePopupController>());
+            DragTo("HandTool", Pos("Spot1"));
+            Host.Run(1);
+            var acne = Find<AncePopupController>();
+            Assert.NotNull(acne);
+            var center = Host.ScreenPoint(acne.container.position);
+            Host.Drag(center, center + new Vector2(40, 0), 4);
+            Host.Run(1.5f);
+            Assert.Equal(1, view.anceContainer.childCount);
+        }
     }
 }
