@@ -99,7 +99,7 @@ public class BottleTool : MonoBehaviour
         
         DG.Tweening.Sequence seq = DOTween.Sequence();
 
-        // Tilts 0.3 s, pours 0.8 s, then rotates to -80 over 0.3 s, about 1.4 s in total.
+        // Tilts 0.3 s, pours 0.8 s, then turns back upright over 0.3 s, about 1.4 s in total.
         seq.Append(transform.DOLocalRotate(new Vector3(0, 0, 80), 0.3f));
         seq.AppendCallback(() =>
             {
@@ -116,7 +116,7 @@ public class BottleTool : MonoBehaviour
                 AudioManager.Instance.StopMusicByPath("Effect/Perfume/pouring");
             });
         
-        seq.Append(transform.DOLocalRotate(new Vector3(0, 0, -80), 0.3f));
+        seq.Append(transform.DOLocalRotate(new Vector3(0, 0, 0), 0.3f));
     }
     
 }

@@ -91,5 +91,20 @@ namespace GameTests
             Assert.True(Arrive<MapPageManager>(12));
             Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());
         }
+
+        [Fact]
+        public void APouredBottleStandsUprightAgain()
+        {
+            Play(2);
+            Tap("BtnJuice");
+            Host.Run(1);
+            var perfume = Find<PerfumePopup>();
+            var bottle = Enumerable.Range(1, 8).Select(id => perfume.bottlesContainer.Find(id + "/bottle")).First(b => b.GetComponent<CollisionTriggerTool>().colliders != null);
+            DragPath(10, bottle.position, perfume.bowlWater.position);
+            Host.Run(0.5f);
+            Assert.NotEqual(0f, bottle.localRotation.z, 3);
+            Host.Run(1.5f);
+            Assert.Equal(0f, bottle.localRotation.z, 3);
+        }
     }
 }
