@@ -11,8 +11,7 @@ public class IapPopUp : BasePopUp
         None,
         Full_Content,
         Full_Level,
-        Full_Version,
-        No_Ads
+        Full_Version
     }
 
     /// <summary>The open shop, null when none is open.</summary>

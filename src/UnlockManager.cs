@@ -105,8 +105,6 @@ public class UnlockManager
                 return GetUnlockContents();
             case IapPopUp.IapShopType.Full_Level:
                 return GetUnlockAllLevel();
-            case IapPopUp.IapShopType.No_Ads:
-                return GetUnlockFullVersion() || Store.IsOwned(ProductId(type));
             default:
                 return GetUnlockFullVersion();
         }
@@ -140,9 +138,6 @@ public class UnlockManager
                 if (full)
                 {
                     EventDispatcher.DispatchEvent(GameManager.EVENT_UNLOCK_FULL);
-                }
-                if (full || type == IapPopUp.IapShopType.No_Ads)
-                {
                     EventDispatcher.DispatchEvent(GameManager.EVENT_UNLOCK_NOADS);
                 }
             }

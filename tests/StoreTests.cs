@@ -49,7 +49,6 @@ namespace GameTests
             Assert.False(UnlockManager.instance.GetUnlockFullVersion());
             Assert.False(UnlockManager.instance.GetUnlockAllLevel());
             Assert.False(UnlockManager.instance.GetUnlockContents());
-            Assert.False(UnlockManager.instance.IsUnlocked(IapPopUp.IapShopType.No_Ads));
         }
 
         [Fact]
@@ -162,7 +161,6 @@ namespace GameTests
             Assert.False(Named("store").activeSelf);
             Assert.False(curler.transform.Find("Lock").gameObject.activeSelf);
             Assert.True(curler.GetComponent<UGUIDrag>().enabled);
-            Assert.True(UnlockManager.instance.IsUnlocked(IapPopUp.IapShopType.No_Ads));
 
             Restart();
             Enter<MapPageManager>("MapPage");
