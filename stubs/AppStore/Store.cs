@@ -1,6 +1,6 @@
 // A plain stand-in for the app store's billing service (namespace AppStore). It answers every
-// purchase as not paid. Only a test's own call to MarkPaid lets a later purchase of that product
-// go through; what was bought stays owned for the rest of the process, as a store account would
+// purchase as not paid. Only a test's own call to MarkPaid makes every later purchase of that
+// product go through; what was bought stays owned for the rest of the process, as a store account would
 // keep it.
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ namespace AppStore
         /// <summary>True once the product was bought.</summary>
         public static bool IsOwned(string productId) => s_Owned.Contains(productId);
 
-        /// <summary>For tests only: the next purchase of this product is paid.</summary>
+        /// <summary>For tests only: every later purchase of this product is paid.</summary>
         public static void MarkPaid(string productId) => s_Paid.Add(productId);
 
         /// <summary>For tests only: a new store account, with nothing paid or owned.</summary>
