@@ -169,13 +169,4 @@ static class Build
         tip.gameObject.SetActive(false);
         return tip;
     }
-
-    public static Texture2D Mask(int w, int h)
-    {
-        var mask = new Texture2D(w, h);
-        var pixels = new Color32[w * h];
-        for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color32(255, 255, 255, 255);
-        mask.SetPixels32(pixels);
-        return mask;
-    }
 }

@@ -96,7 +96,7 @@ namespace GameTests
             Tap("Anim_8");
             Host.Run(0.5f);
             var dial = SportPageManager.Instance.viewController.circleSliderController;
-            Vector3 At(float deg) => dial.transform.TransformPoint(new Vector3(Mathf.Cos(deg * Mathf.Deg2Rad), Mathf.Sin(deg * Mathf.Deg2Rad)) * 150);
+            Vector3 At(float deg) => SportLevelTests.DialAt(dial, deg);
             Host.PointerMove(Host.ScreenPoint(At(10)));
             DragPath(1, At(10), At(70), At(40), At(20), At(80), At(120), At(160), At(200), At(240), At(280), At(320), At(350));
             Assert.Equal(0, dial.aroundCount);

@@ -8,8 +8,8 @@ namespace GameTests
     {
         static Vector3 SliderAt(Slider s, float value) => s.transform.TransformPoint(new Vector3((value - 0.5f) * 400, 0));
 
-        static Vector3 DialAt(CircleSlider c, float degrees) =>
-            c.transform.TransformPoint(new Vector3(Mathf.Cos(degrees * Mathf.Deg2Rad), Mathf.Sin(degrees * Mathf.Deg2Rad)) * 150);
+        internal static Vector3 DialAt(CircleSlider c, float degrees) =>
+            c.transform.TransformPoint(new Vector3(Mathf.Cos(degrees * Mathf.PI / 180), Mathf.Sin(degrees * Mathf.PI / 180)) * 150);
 
         /// <summary>Ten strokes: up to the far end and back to the start.</summary>
         static void Strokes(Slider s, int count = 10)

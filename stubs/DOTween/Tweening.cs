@@ -11,9 +11,9 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, OutQuad, InBack, OutBack }
+    public enum Ease { Linear, InSine, OutSine, InOutSine, OutQuad, InBack, OutBack }
     public enum LoopType { Restart, Yoyo }
-    public enum RotateMode { Fast, FastBeyond360, LocalAxisAdd }
+    public enum RotateMode { Fast, LocalAxisAdd }
 
     public abstract class Tween
     {
@@ -273,9 +273,7 @@ namespace DG.Tweening
                 var startRotation = t.localRotation;
                 var s = startRotation.eulerAngles;
                 if (mode == RotateMode.LocalAxisAdd) return p => t.localRotation = startRotation * Quaternion.Euler(end * p);
-                var delta = mode == RotateMode.Fast
-                    ? new Vector3(Mathf.DeltaAngle(s.x, end.x), Mathf.DeltaAngle(s.y, end.y), Mathf.DeltaAngle(s.z, end.z))
-                    : end - s;
+                var delta = new Vector3(Mathf.DeltaAngle(s.x, end.x), Mathf.DeltaAngle(s.y, end.y), Mathf.DeltaAngle(s.z, end.z));
                 return p => t.localRotation = Quaternion.Euler(s + delta * p);
             });
 

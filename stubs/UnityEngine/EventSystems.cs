@@ -138,10 +138,6 @@ namespace UnityEngine
             PointerUp();
         }
 
-        /// <summary>Drags an object from its place on the screen to a world point.</summary>
-        public static void Drag(GameObject target, Vector3 toWorld, int steps = 10) =>
-            Drag(ScreenPoint(target.transform.position), ScreenPoint(toWorld), steps);
-
         /// <summary>Sets the touches (none to lift every finger) and runs a frame.</summary>
         public static void Touches(params Vector2[] points) { Input.SetTouches(points); Frame(); }
     }

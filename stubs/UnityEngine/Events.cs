@@ -58,14 +58,11 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => m_Runtime.Add(call);
-        public void RemoveListener(UnityAction call) => m_Runtime.Remove(call);
         public void Invoke() => InvokeAll(null);
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => m_Runtime.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Runtime.Remove(call);
         public void Invoke(T0 arg0) => InvokeAll(new object[] { arg0 });
     }
 }

@@ -6,7 +6,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Bilinear }
     public enum SpriteMeshType { FullRect, Tight }
 
     public class Texture : Object
@@ -87,7 +87,6 @@ namespace UnityEngine
         bool m_Playing;
         Color m_StartColor = Color.white;
 
-        public bool isPlaying => m_Playing;
         public MainModule main => new MainModule(this);
         public void Play() => m_Playing = true;
         public void Stop() => m_Playing = false;
@@ -104,7 +103,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public bool orthographic = true;
 
         public static Camera main => Host.AllLive().OfType<Camera>().FirstOrDefault(c => c.enabled);
 

@@ -25,7 +25,6 @@ namespace UnityEngine
     public struct Touch
     {
         public Vector2 position;
-        public int fingerId;
     }
 
     /// <summary>Mouse button 0 and touches, as the host sets them between frames.</summary>
@@ -46,11 +45,11 @@ namespace UnityEngine
         internal static void EndFrame() => s_Previous = s_Held;
         internal static void Set(bool held, Vector3 position) { s_Held = held; s_Position = position; }
         internal static void SetTouches(Vector2[] points) =>
-            s_Touches = points.Select((p, i) => new Touch { position = p, fingerId = i }).ToArray();
+            s_Touches = points.Select(p => new Touch { position = p }).ToArray();
         internal static void Reset() { s_Held = s_Previous = s_Down = s_Up = false; s_Position = Vector3.zero; s_Touches = new Touch[0]; }
     }
 
-    public enum RuntimePlatform { LinuxPlayer, WindowsEditor, OSXEditor, Android, IPhonePlayer }
+    public enum RuntimePlatform { LinuxPlayer, WindowsEditor, OSXEditor }
 
     public static class Application
     {
