@@ -1,7 +1,7 @@
 // A plain stand-in for the app store's billing service (namespace AppStore). It answers every
 // purchase as not paid. Only a test's own call to MarkPaid makes every later purchase of that
-// product go through; what was bought stays owned for the rest of the process, as a store account would
-// keep it.
+// product go through; what was bought stays owned for the rest of the process, as a store account
+// would keep it.
 using System;
 using System.Collections.Generic;
 
