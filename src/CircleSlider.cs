@@ -21,6 +21,7 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
     private float m_tempAngle;
     private float m_pecentValue;
     private int m_aroundCount;
+    private float m_startAngle;
 
     private GraphicRaycaster ray;
     private StandaloneInputModule input;
@@ -49,7 +50,7 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
     }
 
     // Use this for initialization
-    public void Start() {
+    public void Awake() {
         // The radius comes from where the handle sits at start, so the handle must be placed on
         // the ring.
         circleRadius = Mathf.Sqrt(Mathf.Pow(handleButton.localPosition.x, 2) + Mathf.Pow(handleButton.localPosition.y, 2));
@@ -60,6 +61,7 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
         if (m_tempAngle < 0) {
             m_tempAngle = 360 + m_tempAngle;
         }
+        m_startAngle = m_tempAngle;
         handleButtonLocation = handleButton.localPosition;
 
         ray = GetComponentInParent<GraphicRaycaster>();
@@ -69,10 +71,12 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
     public void ReSet() {
         handleButton.GetComponent<Image>().raycastTarget = true;
         handleButton.localPosition = handleButtonLocation;
+        m_aroundCount = 0;
+        m_tempAngle = m_startAngle;
     }
     /// <summary>
-    /// Disables hits on the handle; ReSet turns them back on. Neither clears aroundCount or the
-    /// stored angle.
+    /// Disables hits on the handle; ReSet turns them back on and clears aroundCount and the stored
+    /// angle.
     /// </summary>
     public void Stop() {
         handleButton.localPosition = handleButtonLocation;

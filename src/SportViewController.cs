@@ -278,6 +278,8 @@ public class SportViewController : BaseView
                 m_curAnimationName = "fubu";
                 modelArmature.animation.Play(m_curAnimationName, 1);
                 m_isStopAnimation = false;
+                m_curRunDistance = 0;
+                m_isRunComplete = false;
 
                 SportPageManager.Instance.uiController.ShowPageUI(m_pageID, m_curAnimationID);
                 AudioManager.Instance.PlaySoundEffect("lv5/3", 1, 0);
@@ -294,6 +296,7 @@ public class SportViewController : BaseView
                 modelArmature.animation.timeScale = 0;
                 SportPageManager.Instance.uiController.ShowPageUI(m_pageID, m_curAnimationID);
                 m_isStopAnimation = false;
+                circleSliderController.ReSet();
                 AudioManager.Instance.PlaySoundEffect("lv5/4", 1, 0);
             }
             else if (m_curAnimationID == 3)

@@ -23,6 +23,23 @@ namespace GameTests
             Host.Run(0.5f);
         }
 
+        /// <summary>Ten turns of the dial, in 30° steps from 10°.</summary>
+        static void TurnDial(CircleSlider dial)
+        {
+            var turns = new Vector3[10 * 12 + 1];
+            for (int i = 0; i < turns.Length; i++) turns[i] = DialAt(dial, (i * 30 + 10) % 360);
+            Host.PointerMove(Host.ScreenPoint(turns[0]));
+            DragPath(1, turns);
+        }
+
+        /// <summary>Start, then add up to the top speed.</summary>
+        void RunTreadmill()
+        {
+            Tap("start");
+            Host.Run(1.2f);
+            for (int i = 0; i < 10; i++) Tap("add");
+        }
+
         [Fact]
         public void NineExercisesEachMarkTheTipBoardAndTheLastEndsTheLevel()
         {
@@ -55,19 +72,13 @@ namespace GameTests
             Assert.Equal(1, Count("lv5/6"));
 
             Exercise(8);
-            var dial = view.circleSliderController;
-            var turns = new Vector3[10 * 12 + 1];
-            for (int i = 0; i < turns.Length; i++) turns[i] = DialAt(dial, (i * 30 + 10) % 360);
-            Host.PointerMove(Host.ScreenPoint(turns[0]));
-            DragPath(1, turns);
-            Assert.Equal(10, dial.aroundCount);
+            TurnDial(view.circleSliderController);
+            Assert.Equal(10, view.circleSliderController.aroundCount);
             Host.Run(4.2f);
             Assert.Equal(Vector3.one, page.selectPage.okIcons[7].localScale);
 
             Exercise(7);
-            Tap("start");
-            Host.Run(1.2f);
-            for (int i = 0; i < 10; i++) Tap("add");
+            RunTreadmill();
             Assert.False(page.uiController.displaAdd.interactable);
             Tap("decrease");
             Assert.True(page.uiController.displaAdd.interactable);
@@ -77,6 +88,26 @@ namespace GameTests
             Assert.True(page.selectPage.CheckCompleteAllAnimation());
             Assert.Equal(6, UnlockManager.instance.GetUnlockMapLevel());
             Assert.True(Arrive<MapPageManager>(6));
+        }
+
+        [Fact]
+        public void AFinishedTreadmillOrDialDoneAgainReturnsToSelectWithoutCountingTwice()
+        {
+            Play(5);
+            var page = SportPageManager.Instance;
+            foreach (var index in new[] { 7, 7, 8, 8 })
+            {
+                Exercise(index);
+                if (index == 7) RunTreadmill();
+                else
+                {
+                    var dial = page.viewController.circleSliderController;
+                    Assert.Equal(150, dial.handleButton.localPosition.x, 1);
+                    TurnDial(dial);
+                }
+                Assert.True(RunUntil(() => page.selectPage.gameObject.activeSelf, 30));
+                Assert.Equal(index - 6, page.selectPage.GetCompleteAnimationCount());
+            }
         }
     }
 }
