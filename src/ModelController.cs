@@ -169,6 +169,11 @@ public class ModelController : BaseView
             ChangeJacket(recordId["jacket"]);
         }
 
+        if (recordId.ContainsKey("coat") && recordId["coat"] > 0)
+        {
+            ChangeCoat(recordId["coat"]);
+        }
+
         if (recordId.ContainsKey("pant") && recordId["pant"] > 0)
         {
             ChangePant(recordId["pant"]);
@@ -277,8 +282,6 @@ public class ModelController : BaseView
     }
     void ChangeCoat(int idx)
     {
-        // The coat id is recorded but ShowDressup never reads it back, so coats are not restored
-        // on a new instance.
         recordId["coat"] = idx;
         string path = string.Format("dressup/coat/coat_0/{0}.png", idx);
         StartCoroutine(LoadTexture(path, (tx) =>

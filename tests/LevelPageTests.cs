@@ -128,6 +128,10 @@ namespace GameTests
             Assert.True(RunUntil(() => UnlockManager.instance.GetUnlockMapLevel() == 8, 4));
             Assert.Equal(1, Count("lv7/story/6"));
             Assert.True(Arrive<MapPageManager>(4));
+
+            Tap("L7");
+            Assert.True(Arrive<DressPageManager>(8));
+            Assert.True(RunUntil(() => Slot("g_coat_0").texture?.name == "dressup/coat/coat_0/1.png", 1));
         }
     }
 }
