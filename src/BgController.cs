@@ -281,9 +281,8 @@ public class BgController : MonoBehaviour
     protected void OnDestroy()
     {
         isEnteredMap = true;
-        // Saved as world x but restored as local x in Start, so it returns to the same place only
-        // if the parent sits at the world origin without scale.
-        lastX = dragTarget.position.x;
+        // Saved as the local x that Start restores.
+        lastX = dragTarget.localPosition.x;
         lastDirect = moveDirect;
     }
 }

@@ -153,6 +153,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void OnceAllLevelsAreDoneTheMapComesBackFromALevelWhereItWas()
+        {
+            UnlockManager.instance.SetMapLevel(8);
+            Host.RegisterScene("Level7", () => new GameObject("Level7 content"));
+            Load("MapPage");
+            Host.Run(1);
+            var bg = Find<BgController>().transform;
+            float last = 0;
+            Tap("L7");
+            Assert.True(RunUntil(() => { if (bg) last = bg.localPosition.x; return !bg; }, 5));
+            Load("MapPage");
+            Host.Frame();
+            Assert.Equal(last, Find<BgController>().transform.localPosition.x, 0.05);
+        }
+
+        [Fact]
         public void TheEyeFollowsThePointerWithinItsBox()
         {
             Load("MapPage");
