@@ -54,6 +54,7 @@ public class SportViewController : BaseView
         if (m_isStopAnimation)
         {
             sliderController.value = 0;
+            return;
         }
 
         // One repetition is a full sweep up to 0.5 and back down to 0. While m_isLager is true the

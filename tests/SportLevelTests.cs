@@ -109,5 +109,25 @@ namespace GameTests
                 Assert.Equal(index - 6, page.selectPage.GetCompleteAnimationCount());
             }
         }
+
+        [Fact]
+        public void AFinishedSliderStaysAtZeroWhenTheHeldFingerMovesOn()
+        {
+            Play(5);
+            Exercise(1);
+            var slider = SportPageManager.Instance.viewController.sliderController;
+            Strokes(slider, 9);
+            Host.PointerDown(Host.ScreenPoint(SliderAt(slider, 0)));
+            Host.PointerMove(Host.ScreenPoint(SliderAt(slider, 1)));
+            Host.PointerMove(Host.ScreenPoint(SliderAt(slider, 0.0005f)));
+            Host.PointerMove(Host.ScreenPoint(SliderAt(slider, 0.3f)));
+            Host.PointerUp();
+            Host.Run(0.3f);
+            Assert.Equal(0, slider.value);
+            Assert.Equal(1, SportPageManager.Instance.uiController.progressBar.fillAmount, 3);
+            Host.Run(4.2f);
+            Assert.Equal(1, SportPageManager.Instance.selectPage.GetCompleteAnimationCount());
+            Assert.Equal(1, Count("Effect/little_success"));
+        }
     }
 }
