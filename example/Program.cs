@@ -8,7 +8,9 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// Does the engine's part: sets up the stand-in, loads HomePage with the game's own classes and
 /// runs the player loop. Each argument is a tap on what the scene names so (play, skip, L1..L7,
-/// home, shop, a level's tools and icons), or A:B, a drag from A that rubs over B. It prints each
+/// home, shop, a level's tools and icons); A:B, a drag from A that rubs over B along its axes and lets
+/// go on its centre; A:B:C..., a drag from A through the centre of each further object; A@B, a drag
+/// from A once around B's centre; or wait, four seconds with no input. It prints each
 /// scene it loads, each sound that plays and the progress it saves.
 /// Usage: Example [--progress FILE] [--assets DIR] word...
 /// </summary>
@@ -36,24 +38,25 @@ public static class Program
         {
             Console.WriteLine("> " + word);
             var saved = Saved(progress);
-            int sounds = Host.Played.Count;
-            var named = word.Split(':').Select(Scenes.Named).ToArray();
-            bool held = named.Length <= 2 && named.All(go => go);
-            if (held)
+            var turn = word.Split('@');
+            var named = (turn.Length == 2 ? turn : word.Split(':')).Select(Scenes.Named).ToArray();
+            bool open = word == "wait" || named.All(go => go);
+            if (open)
             {
-                if (named.Length == 1) Host.Click(named[0]);
-                else
+                if (word == "wait") { }
+                else if (turn.Length == 2) Turn(named[0].transform.position, named[1].transform.position);
+                else if (named.Length == 1) Host.Click(named[0]);
+                else if (named.Length == 2)
                 {
                     var size = Extent(named[1]);
-                    Scribble(named[0].transform.position, named[1].transform.position, size.x, size.y);
+                    Scribble(named[0].transform.position, named[1].transform.position, size.x, size.y, named[1].transform.rotation.eulerAngles.z);
                 }
+                else DragPath(10, named.Select(go => go.transform.position).ToArray());
                 Settle();
             }
             var now = Saved(progress);
             foreach (var line in now.Except(saved)) Console.WriteLine("  progress: " + line);
-            // A drag may be silent, as painting is; a tap that nothing answers is not open.
-            if (!held || named.Length == 1 && Host.Played.Count == sounds && now.SequenceEqual(saved))
-                Console.WriteLine($"  nothing happens: '{word}' is not open here");
+            if (!open) Console.WriteLine($"  nothing happens: '{word}' is not open here");
         }
     }
 
@@ -88,16 +91,27 @@ public static class Program
         Host.PointerUp();
     }
 
-    /// <summary>Presses at from, moves to and fro over a w by h area around center, rows 0.2 apart, then lets go.</summary>
-    public static void Scribble(Vector3 from, Vector3 center, float w, float h)
+    /// <summary>Presses at from, moves to and fro over a w by h area around center along axes turned by degrees,
+    /// rows 0.2 apart, then lets go on center.</summary>
+    public static void Scribble(Vector3 from, Vector3 center, float w, float h, float degrees = 0)
     {
+        var turn = Quaternion.Euler(0, 0, degrees);
         var points = new List<Vector3> { from };
         for (float y = -h / 2; y <= h / 2 + 0.01f; y += 0.2f)
         {
-            points.Add(center + new Vector3(-w / 2, y));
-            points.Add(center + new Vector3(w / 2, y));
+            points.Add(center + turn * new Vector3(-w / 2, y));
+            points.Add(center + turn * new Vector3(w / 2, y));
         }
+        points.Add(center);
         DragPath(10, points.ToArray());
+    }
+
+    /// <summary>Presses at from and turns once anticlockwise around center in 15 degree steps, then lets go.</summary>
+    static void Turn(Vector3 from, Vector3 center)
+    {
+        var points = new Vector3[25];
+        for (int i = 0; i < points.Length; i++) points[i] = center + Quaternion.Euler(0, 0, i * 15) * (from - center);
+        DragPath(1, points);
     }
 
     static string[] Saved(string file) => File.Exists(file) ? File.ReadAllLines(file) : new string[0];
