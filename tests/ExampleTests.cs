@@ -56,32 +56,15 @@ namespace GameTests
         [Fact]
         public void TheReadmeLevelLinesPlayEachLevelFromTheMapToItsEndAndOpenTheNext()
         {
-            var run = RunExample(("play skip skip skip L1 HairTool:Hair hair_2 back BrowTool:Brows eyebrow_2 back EyeShadowTool:EyeZone color_3 " +
-                "EyePaint:EyePaint BtnClose BtnBlusher blusher_2 back LipTool:MouthZone LipPaint:LipPaint BtnClose").Split(' '));
-            Assert.DoesNotContain("nothing happens", run);
-            InOrder(run, "scene: Level1", "sound: lv1/5", "scene: MapPage", "progress: UnlockMapLevel=2");
-
-            string rub = " Handle:Slider Handle:Slider Handle:Slider", turn = string.Concat(Enumerable.Repeat(" Handle@Circle", 10));
-            var lines = new[]
+            const string start = "    dotnet run --project example -- --progress /tmp/new.txt ";
+            var lines = File.ReadAllLines(Path.Combine(Path.GetDirectoryName(Shipped), "README.md")).Where(line => line.StartsWith(start)).ToArray();
+            Assert.Equal(7, lines.Length);
+            for (int level = 1; level <= 7; level++)
             {
-                "play L2 BtnCake cream_1 BtnClose BtnJuice 1:BowlWater 2:BowlWater 3:BowlWater 4:BowlWater 5:BowlWater 6:BowlWater 7:BowlWater " +
-                    "8:BowlWater Spoon:BowlWater JuiceFull:Cup1 BtnDesk desk_1 back FlowerTool:FlowerSpot flower_1 back CandleTool:Candles " +
-                    "MatchTool:MatchBox:Candle1:Candle2:Candle3 wait wait",
-                "play L3 wait wait wait wait wait TearTool:Tear1 TearTool:Tear2 CombTool:HairArea CombTool:HairArea DropTool:RedEye2 DropTool:RedEye1 " +
-                    "HandTool:Spot2 Spot2:Spot1 HandTool:Spot1 Spot1:RedEye1 BtnMask 7:Bowl 1:Bowl 3:Bowl SwitchCollider BowTop:Perfume " +
-                    "MaskFull:MaskPainter Shower:MaskPainter",
-                "play L4 good4:box good5:box good3:box good2:box good1:box Btnsofa sofa_3 back Btnwindow window_1 back Btnwall wall_1 back Btnrug rug_3 back",
-                "play BtnLater L5 Anim_1" + rub + " Anim_2" + rub + " Anim_3" + rub + " Anim_4" + rub + " Anim_5" + rub + " Anim_6" + rub +
-                    " Anim_7 start add add add add add add add add wait Anim_8" + turn + " Anim_9" + rub + " wait",
-                "play L6 Shampoo:HairArea Shower:HairArea Drier:HairWater Drier:HairWater Scissors:HairArea style_3 back DyeComb:HairArea color_2 back " +
-                    "BtnHeadwear headwear_1 back",
-                "play L7 top_2 pant_2 shoe_2 bracelet_1 coat_1 done wait wait wait wait",
-            };
-            for (int level = 2; level <= 7; level++)
-            {
-                run = RunExample(lines[level - 2].Split(' '));
+                var run = RunExample(lines[level - 1].Substring(start.Length).Split(' '));
                 Assert.DoesNotContain("nothing happens", run);
                 InOrder(run, "scene: Level" + level, "progress: UnlockMapLevel=" + (level + 1));
+                if (level == 1) InOrder(run, "scene: Level1", "sound: lv1/5", "scene: MapPage", "progress: UnlockMapLevel=2");
             }
         }
     }

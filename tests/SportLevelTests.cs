@@ -117,11 +117,7 @@ namespace GameTests
             Exercise(1);
             var slider = SportPageManager.Instance.viewController.sliderController;
             Strokes(slider, 9);
-            Host.PointerDown(Host.ScreenPoint(SliderAt(slider, 0)));
-            Host.PointerMove(Host.ScreenPoint(SliderAt(slider, 1)));
-            Host.PointerMove(Host.ScreenPoint(SliderAt(slider, 0.0005f)));
-            Host.PointerMove(Host.ScreenPoint(SliderAt(slider, 0.3f)));
-            Host.PointerUp();
+            DragPath(1, SliderAt(slider, 0), SliderAt(slider, 1), SliderAt(slider, 0.0005f), SliderAt(slider, 0.3f));
             Host.Run(0.3f);
             Assert.Equal(0, slider.value);
             Assert.Equal(1, SportPageManager.Instance.uiController.progressBar.fillAmount, 3);
