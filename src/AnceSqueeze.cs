@@ -26,8 +26,9 @@ public class AnceSqueeze : MonoBehaviour
     {
         if (Input.touchCount < 2)
         {
-            // After a pinch, single-pointer input is ignored until m_IsTwoFinger is cleared, which
-            // happens only in the editor branch below.
+            // After a pinch, single-pointer input is ignored until m_IsTwoFinger is cleared once no
+            // finger is down (below). A new pinch compares with no earlier distance.
+            m_LastDistance = 0;
             if (m_IsTwoFinger == false)
             {
                 if (Input.GetMouseButtonDown(0))
@@ -77,13 +78,10 @@ public class AnceSqueeze : MonoBehaviour
             m_IsTwoFinger = true;
         }
 
-        if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor)
+        //改变标记
+        if (Input.touchCount == 0)
         {
-            //改变标记
-            if (Input.touchCount == 0)
-            {
-                m_IsTwoFinger = false;
-            }
+            m_IsTwoFinger = false;
         }
     }
 

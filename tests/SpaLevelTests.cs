@@ -47,6 +47,8 @@ namespace GameTests
             Host.Run(1);
             var acne = Find<AncePopupController>();
             var center = Host.ScreenPoint(acne.container.position);
+            Host.Touches(center - new Vector2(20, 0), center + new Vector2(20, 0));
+            Host.Touches();
             Host.Drag(center, center + new Vector2(10, 0), 2);
             Assert.False(acne.squeeze.finish);
             Host.Drag(center, center + new Vector2(40, 0), 4);

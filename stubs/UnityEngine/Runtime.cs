@@ -49,15 +49,12 @@ namespace UnityEngine
         internal static void Reset() { s_Held = s_Previous = s_Down = s_Up = false; s_Position = Vector3.zero; s_Touches = new Touch[0]; }
     }
 
-    public enum RuntimePlatform { LinuxPlayer, WindowsEditor, OSXEditor }
-
     public static class Application
     {
-        public static RuntimePlatform platform { get; set; }
         public static bool isPlaying => true;
         /// <summary>Set by the host: the folder the game's images are read from.</summary>
         public static string streamingAssetsPath { get; set; } = "";
-        internal static void Reset() { platform = RuntimePlatform.LinuxPlayer; streamingAssetsPath = ""; }
+        internal static void Reset() { streamingAssetsPath = ""; }
     }
 
     public class AsyncOperation : YieldInstruction
