@@ -213,7 +213,6 @@ public class CakePopupController : BasePopUp
                 if (!isSuccess)
                 {
                     var temp = obj.transform;
-                    Destroy(obj);
                     temp.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() => Destroy(temp.gameObject));
                 }
             };
@@ -231,10 +230,11 @@ public class CakePopupController : BasePopUp
                 }
                 if (!isIn)
                 {
-                    // While the gem is outside the range its scale wobbles by sin(frameCount) *
-                    // 0.1 on x and y each frame, and is reset to 1 once it is back inside.
+                    // While the gem is outside the range its scale wobbles around 1 by
+                    // sin(frameCount) * 0.1 on x and y each frame, and is reset to 1 once it is
+                    // back inside.
                     var n = Mathf.Sin(Time.frameCount) * 0.1f;
-                    drager.transform.localScale += new Vector3(n, n, 1);
+                    drager.transform.localScale = new Vector3(1 + n, 1 + n, 1);
                 }
                 else
                 {

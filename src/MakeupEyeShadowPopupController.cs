@@ -335,10 +335,7 @@ public class MakeupEyeShadowPopupController : BasePopUp
 					if (!isTarget)
 					{
 						Transform temp = obj.transform;
-						// Destroy runs at the end of the frame, so the shrink tween still plays
-						// for that frame before the OnComplete destroy; both calls target the same
-						// object.
-						Destroy(obj);
+						// The gem shrinks away and is destroyed when the tween completes.
 						temp.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() =>
 						                   {
 							                   Destroy(temp.gameObject);
@@ -377,11 +374,10 @@ public class MakeupEyeShadowPopupController : BasePopUp
 					
 					if (!isTarget)
 					{
-						// While any corner is outside the range, scale wobbles by
-						// sin(frameCount)*0.1 each frame to warn the player; z also grows by 1
-						// every frame, which the end of the drag undoes by resetting localScale.
+						// While any corner is outside the range, scale wobbles around 1 by
+						// sin(frameCount)*0.1 each frame to warn the player.
 						float num = Mathf.Sin(Time.frameCount) * 0.1f;
-						drager.transform.localScale += new Vector3(num, num, 1);
+						drager.transform.localScale = new Vector3(1 + num, 1 + num, 1);
 						break;
 					}
 					else

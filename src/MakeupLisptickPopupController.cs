@@ -330,7 +330,6 @@ public class MakeupLisptickPopupController : BasePopUp
                 if (!isIn)
                 {
                     var temp = obj.transform;
-                    Destroy(obj);
                     temp.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).OnComplete(() => { Destroy(temp.gameObject); });
                 }
             };
@@ -350,7 +349,7 @@ public class MakeupLisptickPopupController : BasePopUp
                 if (!isIn)
                 {
                     var s = Mathf.Sin(Time.frameCount) * 0.1f;
-                    drager.transform.localScale += new Vector3(s, s, 1);
+                    drager.transform.localScale = new Vector3(1 + s, 1 + s, 1);
                 }
                 else
                 {
