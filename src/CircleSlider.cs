@@ -84,7 +84,9 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
         isPointerDown = false;
     }
     public void OnPointerEnter(PointerEventData eventData) {
-        // Started by name, so StopCoroutine("TrackPointer") can stop it.
+        // Started by name, so StopCoroutine("TrackPointer") can stop the one an earlier enter
+        // started.
+        StopCoroutine("TrackPointer");
         StartCoroutine("TrackPointer");
     }
 

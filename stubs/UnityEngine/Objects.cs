@@ -183,8 +183,13 @@ namespace UnityEngine
         {
             var m = Host.FindMethod(GetType(), methodName, 0);
             if (m == null) { Debug.LogError($"Coroutine '{methodName}' couldn't be started!"); return null; }
-            return Host.StartCoroutine(this, (IEnumerator)m.Invoke(this, null));
+            var c = Host.StartCoroutine(this, (IEnumerator)m.Invoke(this, null));
+            if (c != null) c.m_Name = methodName;
+            return c;
         }
+
+        /// <summary>Stops the coroutines started by this method name.</summary>
+        public void StopCoroutine(string methodName) => Host.StopCoroutines(this, c => c.m_Name == methodName);
 
         public void StopAllCoroutines() => Host.StopCoroutines(this, c => true);
 
@@ -202,6 +207,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
+        internal string m_Name;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
         internal YieldInstruction m_Wait;
