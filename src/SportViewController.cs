@@ -380,7 +380,9 @@ public class SportViewController : BaseView
         CancelInvoke("UpdateProgressTimer");
         modelArmature.animation.timeScale = 1;
         // A stop from running passes through walk before tanqi. A stop from walking goes straight
-        // to tanqi. Any other state gets no stop animation.
+        // to tanqi. Any other state gets no stop animation, and a start clip still playing no
+        // longer leads into the walk.
+        modelArmature.RemoveEventListener(EventObject.COMPLETE, StartAnimationEvent);
         if (modelArmature.animation.lastAnimationState.name == "paobu") {
             modelArmature.animation.Stop();
             modelArmature.animation.Play("zoulu", 1);
