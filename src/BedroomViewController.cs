@@ -164,9 +164,8 @@ public class BedroomViewController : BaseView
 			list.Add (tag);
 		}
 
-		int num = 5;
 		// Draws all five tags without repeats, giving a random order of 1 to 5.
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < 5; i++) {
 			int idx = UnityEngine.Random.Range (0, list.Count);
 			m_box.AddGoods (list[idx]);
 			list.RemoveAt (idx);

@@ -97,7 +97,7 @@ public class BottleTool : MonoBehaviour
 
         main.startColor = new Color(color.r / 255f, color.g / 255f, color.b / 255f, color.a / 255f);
         
-        DG.Tweening.Sequence seq = DOTween.Sequence();
+        Sequence seq = DOTween.Sequence();
 
         // Tilts 0.3 s, pours 0.8 s, then turns back upright over 0.3 s, about 1.4 s in total.
         seq.Append(transform.DOLocalRotate(new Vector3(0, 0, 80), 0.3f));

@@ -151,7 +151,7 @@ public class MakeupEyeShadowPopupController : BasePopUp
 			if (handTip)
 			{
 				handTip.gameObject.SetActive(true);
-				((RectTransform) handTip).DOAnchorPos(handTip.anchoredPosition + new Vector2(50, 90), 0.85f)
+				handTip.DOAnchorPos(handTip.anchoredPosition + new Vector2(50, 90), 0.85f)
 					.SetLoops(4).OnComplete(() =>
 					{
 						GameObject.Destroy(handTip.gameObject);
@@ -274,15 +274,12 @@ public class MakeupEyeShadowPopupController : BasePopUp
 			GameObject newInstance = new GameObject(iconImage.sprite.name);
 			newInstance.transform.parent = decorateContainer;
 			//设置位置
-			float x = (float)0;
-			float y = (float)0;
-			
 			// Each new gem gets a z 0.01 nearer the camera than the last (the third gem sits at
 			// -0.03), so later gems draw and get picked on top.
 			decorateIdx += 1;
-			float z = (float)-decorateIdx * 0.01f;
+			float z = -decorateIdx * 0.01f;
 
-			newInstance.transform.localPosition = new Vector3(-0.12f + x, 0.98f + y, z);
+			newInstance.transform.localPosition = new Vector3(-0.12f, 0.98f, z);
 			newInstance.transform.localScale = Vector3.one;
 			newInstance.layer = LayerMask.NameToLayer("UI");
 			

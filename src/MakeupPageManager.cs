@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
+using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 
@@ -87,7 +88,7 @@ public class MakeupPageManager : GamePageManager
         }
     }
 
-    public System.Collections.IEnumerator ShowLevelComplete()
+    public IEnumerator ShowLevelComplete()
     {
         this.PlayLevelFinishParticle();
         // Input stays blocked for the 2s finish effect before the map scene loads.

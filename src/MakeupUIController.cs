@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using DG.Tweening;
@@ -87,7 +88,7 @@ public class MakeupUIController : MonoBehaviour
     /// Children start 200 units left and slide back in one after another, 0.1s apart, after the bar
     /// itself arrives at x=80.
     /// </summary>
-    public System.Collections.IEnumerator ShowUI()
+    public IEnumerator ShowUI()
     {
         BlockLayer.Show("BlockLayer2", true, false);
         this.firstBar.gameObject.SetActive(true);

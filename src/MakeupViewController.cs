@@ -334,7 +334,7 @@ public class MakeupViewController : BaseView {
         }
        
         // Cloned after colliders are removed, so the copy carries none.
-        var copyTransform = UnityEngine.Object.Instantiate(tf) as Transform;
+        var copyTransform = Instantiate(tf);
         copyTransform.SetParent(eyeshadowContainer);
         copyTransform.localScale = new Vector3(0.29f, 0.29f, 0.29f);
         copyTransform.localPosition = new Vector3(-0.995f, 0.018f, 0f);

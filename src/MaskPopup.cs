@@ -243,7 +243,6 @@ public class MaskPopup : BasePopUp
             tmp.gameObject.SetActive(true);
             var startPos = tmp.position;
             tmp.position = pos;
-            Sequence seq = DOTween.Sequence();
             // Only bottle 7 fills the bowl water; its drop effect replays 4 times at 0.1 s each,
             // matching the 0.4 s fill.
             tmp.DOMove(startPos, 0.1f).SetLoops(4, LoopType.Restart);
@@ -318,7 +317,7 @@ public class MaskPopup : BasePopUp
     public void Mixing(UITouchScale btn)
     {
         // Disabling the switch blocks a second mix while the 3 s blender run is in progress.
-        btn.GetComponent<UITouchScale>().enabled = false;
+        btn.enabled = false;
         btn.transform.GetChild(0).gameObject.SetActive(false);
         BlockLayer.Show("BlockLayer2");
         mixAnimator.enabled = true;

@@ -105,7 +105,7 @@ public class PerfumePopup : BasePopUp
         {
             if (maxTimes >= 0)
             {
-                int random = UnityEngine.Random.Range(0, maxTimes);
+                int random = Random.Range(0, maxTimes);
                 selectArray[i] = ids[random];
                 int temp = ids[maxTimes];
                 ids[maxTimes] = ids[random];

@@ -276,7 +276,7 @@ public class RoomViewController : BaseView{
 
     public void OnShowJuicePopup()
     {
-        PerfumePopup popup = BasePopUp.Show<PerfumePopup>("PerfumePopup", juiceEmpty);
+        BasePopUp.Show<PerfumePopup>("PerfumePopup", juiceEmpty);
     }
 
     /// <summary>
@@ -322,7 +322,7 @@ public class RoomViewController : BaseView{
         tool.draggingTips[1].gameObject.SetActive(false);
 
         // A block layer stops other input until the last callback removes it.
-        var block = BlockLayer.Show("BlockLayer2",true,false);
+        BlockLayer.Show("BlockLayer2",true,false);
 
         var pos1 = cupTF1.Find("pos");
         var pos2 = cupTF2.Find("pos");
@@ -410,7 +410,7 @@ public class RoomViewController : BaseView{
 
     public void OnShowCakePopup(RectTransform cakeBtn)
     {
-        var popup = BasePopUp.Show<CakePopupController>("CakePopUp", cakeBtn);
+        BasePopUp.Show<CakePopupController>("CakePopUp", cakeBtn);
 
         RoomPageManager.Instance.uiController.PlayToolVoice(6);
     }

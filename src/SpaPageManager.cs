@@ -35,7 +35,7 @@ public class SpaPageManager : GamePageManager
         ModuleManager.Instance.EnterModule("libiistyle_core_spa", false);
         ShowSceneLock("Level3", () =>
         {
-            StoryBoardPopup.ShowStoyBoard("storyboard/3.png", "story/" + 3, 3f).onCloseEvent.AddListener(() =>
+            StoryBoardPopup.ShowStoyBoard("storyboard/3.png", "story/3", 3f).onCloseEvent.AddListener(() =>
             {
                 storyController.StartStory();
             });

@@ -167,7 +167,7 @@ public class SpaUIController : MonoBehaviour
         {
             storeBtn.DOAnchorPosY(-60f, 0.2F).SetEase(Ease.OutBack);
         }
-        mapBtn.DOAnchorPosY(-60f, 0.2F).SetEase(Ease.OutBack).SetDelay(0.1f); ;
+        mapBtn.DOAnchorPosY(-60f, 0.2F).SetEase(Ease.OutBack).SetDelay(0.1f);
         AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1f, 0.2f);
     }
 
