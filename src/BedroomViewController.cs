@@ -108,11 +108,11 @@ public class BedroomViewController : BaseView
 		originOrder = sp.sortingOrder;
 		sp.sortingOrder = 100;
 		sp.gameObject.GetComponent<BoxCollider2D>().enabled = false;
-		SpriteDrag tmp = sp.gameObject.GetComponent<SpriteDrag> ();
-		tmp.sendHoverEvent = true;
+		SpriteDrag drag = sp.gameObject.GetComponent<SpriteDrag> ();
+		drag.sendHoverEvent = true;
 		// Removing before adding keeps a single OnToolBack handler across repeated drags.
-		tmp.OnTweenBackAction -= OnToolBack;
-		tmp.OnTweenBackAction += OnToolBack;
+		drag.OnTweenBackAction -= OnToolBack;
+		drag.OnTweenBackAction += OnToolBack;
 		// No hand hint while dragging; OnEndDrag schedules it again after 3 s.
 		CancelInvoke ("SelectOneShowHandTip");
 	}

@@ -68,14 +68,14 @@ public class BgController : MonoBehaviour
             rayCastCamera = Camera.main;
         fixedY = dragTarget.position.y;
         Vector3 minPoint = Camera.main.ScreenToWorldPoint(Vector3.zero);
-        Vector3 indeMin = transform.parent.InverseTransformPoint(minPoint);
+        Vector3 localMin = transform.parent.InverseTransformPoint(minPoint);
         Vector3 maxPoint = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height));
-        Vector3 indeMax = transform.parent.InverseTransformPoint(maxPoint);
+        Vector3 localMax = transform.parent.InverseTransformPoint(maxPoint);
 
         // 9.785 is the half-width used to keep the map's edges inside the view; the limits are in
         // the parent's local space.
-        float cameraMinX = indeMax.x - 9.785f;
-        float cameraMaxX = indeMin.x + 9.785f;
+        float cameraMinX = localMax.x - 9.785f;
+        float cameraMaxX = localMin.x + 9.785f;
 
         int unlockMap = UnlockManager.instance.GetUnlockMapLevel();
         // While fewer than 8 levels are unlocked, the map centres on the newest unlocked child,
@@ -112,11 +112,11 @@ public class BgController : MonoBehaviour
         }      
 
         // Limits are turned into world x because dragging and drifting compare world positions.
-        Vector3 minIde = dragTarget.parent.TransformPoint(new Vector3(cameraMinX, base.transform.localPosition.y));
-        Vector3 maxInde = dragTarget.parent.TransformPoint(new Vector3(cameraMaxX, base.transform.localPosition.y));
+        Vector3 worldMin = dragTarget.parent.TransformPoint(new Vector3(cameraMinX, base.transform.localPosition.y));
+        Vector3 worldMax = dragTarget.parent.TransformPoint(new Vector3(cameraMaxX, base.transform.localPosition.y));
         
-        m_minX = minIde.x;
-        m_maxX = maxInde.x;
+        m_minX = worldMin.x;
+        m_maxX = worldMax.x;
 
         // The car loops to local x 11.64 every 8 s and jumps back to its start on each loop.
         car.DOLocalMoveX(11.64f, 8).SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart);

@@ -200,11 +200,11 @@ public class CakePopupController : BasePopUp
                 obj.transform.localScale = Vector3.one;
                 // A gem dropped outside rangeCollider shrinks away and is destroyed; one dropped
                 // inside stays where it was released.
-                var ll = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DecorateRangeLayer"));
+                var hits = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DecorateRangeLayer"));
                 var isSuccess = false;
-                for (int i = 0; i < ll.Length; i++)
+                for (int i = 0; i < hits.Length; i++)
                 {
-                    if (ll[i] == rangeCollider)
+                    if (hits[i] == rangeCollider)
                     {
                         isSuccess = true;
                         break;
@@ -218,11 +218,11 @@ public class CakePopupController : BasePopUp
             };
             drager.OnDragAction += obj =>
             {
-                var ll = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DecorateRangeLayer"));
+                var hits = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DecorateRangeLayer"));
                 bool isIn = false;
-                for (int i = 0; i < ll.Length; i++)
+                for (int i = 0; i < hits.Length; i++)
                 {
-                    if (ll[i] == rangeCollider)
+                    if (hits[i] == rangeCollider)
                     {
                         isIn = true;
                         break;

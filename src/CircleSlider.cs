@@ -18,8 +18,8 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
     /// </summary>
     public Image baseCircle;
     private Vector3 handleButtonLocation;
-    private float m_tempAngle;
-    private float m_pecentValue;
+    private float m_lastAngle;
+    private float m_percentValue;
     private int m_aroundCount;
     private float m_startAngle;
 
@@ -35,11 +35,11 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
 
     public float PercentValue {
         get {
-            return m_pecentValue;
+            return m_percentValue;
         }
 
         set {
-            m_pecentValue = value;
+            m_percentValue = value;
         }
     }
 
@@ -57,11 +57,11 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
         // From here on the field holds an absolute radius, not an offset: radius 200 with offset
         // 50 gives 150.
         ignoreInTouchRadiusHandleOffset = circleRadius - ignoreInTouchRadiusHandleOffset;
-        m_tempAngle = Mathf.Atan2(handleButton.localPosition.y, handleButton.localPosition.x) * Mathf.Rad2Deg;
-        if (m_tempAngle < 0) {
-            m_tempAngle = 360 + m_tempAngle;
+        m_lastAngle = Mathf.Atan2(handleButton.localPosition.y, handleButton.localPosition.x) * Mathf.Rad2Deg;
+        if (m_lastAngle < 0) {
+            m_lastAngle = 360 + m_lastAngle;
         }
-        m_startAngle = m_tempAngle;
+        m_startAngle = m_lastAngle;
         handleButtonLocation = handleButton.localPosition;
 
         ray = GetComponentInParent<GraphicRaycaster>();
@@ -72,7 +72,7 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
         handleButton.GetComponent<Image>().raycastTarget = true;
         handleButton.localPosition = handleButtonLocation;
         m_aroundCount = 0;
-        m_tempAngle = m_startAngle;
+        m_lastAngle = m_startAngle;
     }
     /// <summary>
     /// Disables hits on the handle; ReSet turns them back on and clears aroundCount and the stored
@@ -114,12 +114,12 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
                     if (isClockwise) {
                         // Forward moves are accepted only under 45° per frame, so a jump across
                         // the circle is ignored.
-                        if (newAngle > m_tempAngle && newAngle - m_tempAngle < 45f) {
+                        if (newAngle > m_lastAngle && newAngle - m_lastAngle < 45f) {
                             checkChange = true;
                         } else {
                             // Crossing from above 315° to below 45°, e.g. 350° to 10°, counts one
                             // full turn.
-                            if (newAngle < 45f && m_tempAngle > 315f) {
+                            if (newAngle < 45f && m_lastAngle > 315f) {
                                 m_aroundCount++;
                                 m_onAroundChange.Invoke();
                                 checkChange = true;
@@ -128,10 +128,10 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
                     } else {
                         // This direction takes any smaller angle; wrapping from below 45° to above
                         // 315° counts a turn.
-                        if (newAngle < m_tempAngle) {
+                        if (newAngle < m_lastAngle) {
                             checkChange = true;
                         } else {
-                            if (newAngle > 315f && m_tempAngle < 45f) {
+                            if (newAngle > 315f && m_lastAngle < 45f) {
                                 m_aroundCount++;
                                 m_onAroundChange.Invoke();
                                 checkChange = true;
@@ -142,10 +142,10 @@ public class CircleSlider : MonoBehaviour, IPointerEnterHandler,IPointerExitHand
                     if (checkChange) {
                         handleButton.localPosition = new Vector3(Mathf.Cos(angle) * circleRadius, Mathf.Sin(angle) * circleRadius, 0);
                         handleButton.localRotation = Quaternion.Euler(new Vector3(0, 0, newAngle));
-                        m_tempAngle = newAngle;
+                        m_lastAngle = newAngle;
                         // Covers the current turn only: 90° gives 0.25; full turns are in
                         // aroundCount.
-                        m_pecentValue = newAngle / 360f;
+                        m_percentValue = newAngle / 360f;
                         m_onValueChange.Invoke();
                     }
                 }

@@ -34,7 +34,7 @@ public class MakeupEyeShadowPopupController : BasePopUp
 	
 	private bool isDone = false;
 	
-	private Color32[] listickColors = new Color32[]
+	private Color32[] penColors = new Color32[]
 	{
 		new Color32(0xD0, 0x00, 0x60, 0xFF),
 		new Color32(0xFF, 0x23, 0x85, 0xFF),
@@ -225,7 +225,7 @@ public class MakeupEyeShadowPopupController : BasePopUp
 		ShowFinishButton();
 		
 		// Buttons are named with a trailing "_N"; N picks the tool: -1 gives the colourful line, 0
-		// clears the canvas, and 1 to 10 index listickColors as N-1, so any N above 10 or below -1
+		// clears the canvas, and 1 to 10 index penColors as N-1, so any N above 10 or below -1
 		// throws.
 		string tmp = go.name.Substring(go.name.LastIndexOf("_") + 1);
 		
@@ -241,7 +241,7 @@ public class MakeupEyeShadowPopupController : BasePopUp
 		else
 		{
 			this.eyePaint.paintType = RenderTexturePainter.PaintType.DrawLine;
-			this.eyePaint.penColor = listickColors[int.Parse(tmp) - 1];
+			this.eyePaint.penColor = penColors[int.Parse(tmp) - 1];
 		}
 	}
 	

@@ -30,7 +30,7 @@ public class MakeupLisptickPopupController : BasePopUp
     /// Pen colours for the set-colour buttons; a button suffix n picks entry n-1, so suffixes must
     /// stay within 1..10.
     /// </summary>
-    private Color32[] listickColors = new Color32[10] {
+    private Color32[] penColors = new Color32[10] {
         new Color32(208,000,096,255),
         new Color32(255,035,133,255),
         new Color32(255,092,034,255),
@@ -261,7 +261,7 @@ public class MakeupLisptickPopupController : BasePopUp
         else
         {
             this.lisptickPaint.paintType = RenderTexturePainter.PaintType.DrawLine;
-            this.lisptickPaint.penColor = this.listickColors[int.Parse(n) - 1];
+            this.lisptickPaint.penColor = this.penColors[int.Parse(n) - 1];
         }
     }
 
@@ -286,26 +286,26 @@ public class MakeupLisptickPopupController : BasePopUp
         if (container.childCount < 20)
         {
             GamePageManager.gamePageInstance.PlayGeneralRandomSound();
-            var src = go.transform.Find("Icon").GetComponent<Image>();
-            var go2 = new GameObject(src.sprite.name);
-            go2.transform.parent = container;
+            var iconImage = go.transform.Find("Icon").GetComponent<Image>();
+            var newInstance = new GameObject(iconImage.sprite.name);
+            newInstance.transform.parent = container;
             // randX is one of -1.0..0.9 and randY one of -0.5..0.4, in steps of 0.1.
             var randX = UnityEngine.Random.Range(0, 20) / 10.0f - 1.0f;
             var randY = UnityEngine.Random.Range(0, 10) / 10.0f - 0.5f;
             // decorateIdx is never changed here, so z is always 0.
             var z = -this.decorateIdx * 0.01f;
-            go2.transform.localPosition = new Vector3(-0.12f + randX, 0.98f + randY, z);
+            newInstance.transform.localPosition = new Vector3(-0.12f + randX, 0.98f + randY, z);
             // This second assignment is the one that stays in effect.
-            go2.transform.localPosition = new Vector3(randX, randY, z);
-            go2.transform.localScale = Vector3.one;
-            go2.layer = LayerMask.NameToLayer("UI");
-            var r = go2.AddComponent<SpriteRenderer>();
-            r.sprite = src.sprite;
-            r.sortingLayerName = "UI";
-            r.sortingOrder = 5;
-            var single = go2.AddComponent<BoxCollider2D>();
-            single.isTrigger = true;
-            var drager = go2.AddComponent<SpriteDrag>();
+            newInstance.transform.localPosition = new Vector3(randX, randY, z);
+            newInstance.transform.localScale = Vector3.one;
+            newInstance.layer = LayerMask.NameToLayer("UI");
+            var spriteRenderer = newInstance.AddComponent<SpriteRenderer>();
+            spriteRenderer.sprite = iconImage.sprite;
+            spriteRenderer.sortingLayerName = "UI";
+            spriteRenderer.sortingOrder = 5;
+            var collider = newInstance.AddComponent<BoxCollider2D>();
+            collider.isTrigger = true;
+            var drager = newInstance.AddComponent<SpriteDrag>();
             // Both raycast masks use the UI layer, matching the gem's layer set above.
             drager.dragRayCastMask = (1 << LayerMask.NameToLayer("UI"));
             drager.dropRayCastMask = (1 << LayerMask.NameToLayer("UI"));
@@ -317,9 +317,9 @@ public class MakeupLisptickPopupController : BasePopUp
             // is removed.
             drager.OnEndDragAction += (obj) => {
                 obj.transform.localScale = Vector3.one;
-                var backLayer = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DecorateRangeLayer"));
+                var hits = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DecorateRangeLayer"));
                 bool isIn = false;
-                foreach (var c in backLayer)
+                foreach (var c in hits)
                 {
                     if (c == this.rangeCollider)
                     {
@@ -336,9 +336,9 @@ public class MakeupLisptickPopupController : BasePopUp
             // While dragged outside rangeCollider the gem's scale wobbles each frame; inside, its
             // scale resets to one.
             drager.OnDragAction += (obj) => {
-                var cs = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DecorateRangeLayer"));
+                var hits = Physics2D.OverlapPointAll(obj.transform.position, 1 << LayerMask.NameToLayer("DecorateRangeLayer"));
                 bool isIn = false;
-                foreach (var c in cs)
+                foreach (var c in hits)
                 {
                     if (c == this.rangeCollider)
                     {
@@ -356,7 +356,7 @@ public class MakeupLisptickPopupController : BasePopUp
                     obj.transform.localScale = Vector3.one;
                 }
             };
-            this.PlayParticle(go2.transform.position);
+            this.PlayParticle(newInstance.transform.position);
         }
         else
         {
@@ -386,7 +386,7 @@ public class MakeupLisptickPopupController : BasePopUp
         MakeupPageManager.Instance.viewController.RefreshMouthStyle( mouthContainer);
     }
 
-    #region Prarticle
+    #region Particle
 
     private void PlayParticle(Vector3 pos)
     {

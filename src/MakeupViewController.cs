@@ -311,24 +311,24 @@ public class MakeupViewController : BaseView {
         tf.name = "right";
 
        
-        SpriteRenderer[] srs = tf.GetComponentsInChildren<SpriteRenderer>(true);
+        SpriteRenderer[] renderers = tf.GetComponentsInChildren<SpriteRenderer>(true);
         
-        foreach (var item in srs)
+        foreach (var item in renderers)
         {
             item.sortingOrder += sortingOrderOffset;
             item.sortingLayerName = "Default";
         }
-        RenderTexturePainter[] srsrs = tf.GetComponentsInChildren<RenderTexturePainter>(true);
+        RenderTexturePainter[] painters = tf.GetComponentsInChildren<RenderTexturePainter>(true);
       
-        foreach (var item in srsrs)
+        foreach (var item in painters)
         {
             item.sortingOrder += sortingOrderOffset;
             item.sortingLayerName = "Default";
         }
        
         // Colliders are removed so the placed makeup no longer triggers the tools.
-        Collider2D[] cls = tf.GetComponentsInChildren<Collider2D>(true);
-        foreach (var item in cls)
+        Collider2D[] colliders = tf.GetComponentsInChildren<Collider2D>(true);
+        foreach (var item in colliders)
         {
             DestroyImmediate(item);
         }
@@ -341,15 +341,15 @@ public class MakeupViewController : BaseView {
         copyTransform.name = "left";
 
        
-        var rsrs= copyTransform.GetComponentsInChildren<RenderTexturePainter>(true);
+        var copyPainters= copyTransform.GetComponentsInChildren<RenderTexturePainter>(true);
       
         // Indices pair up because the copy has the same hierarchy as the original; the copy is
         // initialised and then given the original's painted texture and mask.
-        for (int i = 0; i < rsrs.Length; i++)
+        for (int i = 0; i < copyPainters.Length; i++)
         {
-            RenderTexturePainter ori = srsrs[i];
+            RenderTexturePainter ori = painters[i];
 
-            RenderTexturePainter copy = rsrs[i];
+            RenderTexturePainter copy = copyPainters[i];
             copy.Init();
             copy.canvasMat.mainTexture = ori.canvasMat.mainTexture;
             copy.maskTexture = ori.maskTexture;
@@ -470,23 +470,23 @@ public class MakeupViewController : BaseView {
         tf.localPosition = Vector3.zero;
         tf.gameObject.layer = LayerMask.NameToLayer("Default");
 
-        SpriteRenderer[] srs = tf.GetComponentsInChildren<SpriteRenderer>(true);
+        SpriteRenderer[] renderers = tf.GetComponentsInChildren<SpriteRenderer>(true);
 
-        foreach (var item in srs)
+        foreach (var item in renderers)
         {
             item.sortingOrder += sortingOrderOffset;
             item.sortingLayerName = "Default";
         }
-        RenderTexturePainter[] srsrs = tf.GetComponentsInChildren<RenderTexturePainter>(true);
+        RenderTexturePainter[] painters = tf.GetComponentsInChildren<RenderTexturePainter>(true);
 
-        foreach (var item in srsrs)
+        foreach (var item in painters)
         {
             item.sortingOrder += sortingOrderOffset;
             item.sortingLayerName = "Default";
         }
 
-        Collider2D[] cls = tf.GetComponentsInChildren<Collider2D>(true);
-        foreach (var item in cls)
+        Collider2D[] colliders = tf.GetComponentsInChildren<Collider2D>(true);
+        foreach (var item in colliders)
         {
             DestroyImmediate(item);
         }

@@ -140,8 +140,8 @@ public class MaskPopup : BasePopUp
         {
             // Checkmark children are named 1-based, so selectArray position 0 maps to "OK/1".
             int blackBottleIndex = index + 1;
-            var tmp = smallBottlesContainer.Find(string.Format("OK/{0}", blackBottleIndex)) as RectTransform;
-            tmp.DOScale(1, 0.2f);
+            var checkmark = smallBottlesContainer.Find(string.Format("OK/{0}", blackBottleIndex)) as RectTransform;
+            checkmark.DOScale(1, 0.2f);
         }
     }
     void SetPerfumeWaterColor(Color32 color)
@@ -164,9 +164,9 @@ public class MaskPopup : BasePopUp
         HideHandTip();
         completeCount++;
         tool.SetDragEnable(false);
-        RectTransform first = tool.transform as RectTransform;
+        RectTransform bottle = tool.transform as RectTransform;
         // Bottle object names must parse as integers; any other name throws FormatException.
-        var bottleID = int.Parse(first.name);
+        var bottleID = int.Parse(bottle.name);
         // Clearing colliders stops a bottle already used from counting again when dragged back
         // onto the bowl.
         tool.colliders = null;
@@ -178,19 +178,19 @@ public class MaskPopup : BasePopUp
         Sequence seq = DOTween.Sequence();
         if (bottleID == 1)
         {
-            seq.Append(first.DOMove(posTarget.position, 0.2f));
-            seq.Join(first.DOLocalRotate(new Vector3(0, 0, 45), 0.2f));
+            seq.Append(bottle.DOMove(posTarget.position, 0.2f));
+            seq.Join(bottle.DOLocalRotate(new Vector3(0, 0, 45), 0.2f));
         }
         else if (bottleID == 3)
         {
             // Bottle 3 is offset half a world unit left of the pour point and is not tilted,
             // unlike 1 and 7.
-            seq.Append(first.DOMove(posTarget.position + Vector3.left * 0.5f, 0.2f));
+            seq.Append(bottle.DOMove(posTarget.position + Vector3.left * 0.5f, 0.2f));
         }
         else if (bottleID == 7)
         {
-            seq.Append(first.DOMove(posTarget.position, 0.2f));
-            seq.Join(first.DOLocalRotate(new Vector3(0, 0, 45), 0.2f));
+            seq.Append(bottle.DOMove(posTarget.position, 0.2f));
+            seq.Join(bottle.DOLocalRotate(new Vector3(0, 0, 45), 0.2f));
         }
         seq.AppendCallback(() =>
         {
@@ -198,7 +198,7 @@ public class MaskPopup : BasePopUp
 
         });
         seq.AppendInterval(0.5f);
-        seq.Append(first.DOLocalRotate(new Vector3(0, 0, 0), 0.1f));
+        seq.Append(bottle.DOLocalRotate(new Vector3(0, 0, 0), 0.1f));
         seq.AppendCallback(() =>
         {
             BlockLayer.Remove();
@@ -217,35 +217,35 @@ public class MaskPopup : BasePopUp
     {
         if (bottleId == 1)
         {
-            var tmp = bowTop.Find("part/1") as RectTransform;
-            tmp.gameObject.SetActive(true);
-            var startPos = tmp.position;
-            tmp.position = pos;
+            var part = bowTop.Find("part/1") as RectTransform;
+            part.gameObject.SetActive(true);
+            var startPos = part.position;
+            part.position = pos;
             // Each ingredient piece flies from the bottle's trigger point back to its layout
             // position in the bowl.
-            tmp.DOMove(startPos, 0.2f);
-            tmp.DOScale(1, 0.2f);
+            part.DOMove(startPos, 0.2f);
+            part.DOScale(1, 0.2f);
             AudioManager.Instance.PlaySoundEffect("Effect/Perfume/water_drop");
         }
         else if (bottleId == 3)
         {
-            var tmp = bowTop.Find("part/3") as RectTransform;
-            tmp.gameObject.SetActive(true);
-            var startPos = tmp.position;
-            tmp.position = pos;
-            tmp.DOMove(startPos, 0.2f);
-            tmp.DOScale(1, 0.2f);
+            var part = bowTop.Find("part/3") as RectTransform;
+            part.gameObject.SetActive(true);
+            var startPos = part.position;
+            part.position = pos;
+            part.DOMove(startPos, 0.2f);
+            part.DOScale(1, 0.2f);
             AudioManager.Instance.PlaySoundEffect("Effect/Perfume/mask_ingredient2");
         }
         else if (bottleId == 7)
         {
-            var tmp = bowTop.Find("part/7") as RectTransform;
-            tmp.gameObject.SetActive(true);
-            var startPos = tmp.position;
-            tmp.position = pos;
+            var part = bowTop.Find("part/7") as RectTransform;
+            part.gameObject.SetActive(true);
+            var startPos = part.position;
+            part.position = pos;
             // Only bottle 7 fills the bowl water; its drop effect replays 4 times at 0.1 s each,
             // matching the 0.4 s fill.
-            tmp.DOMove(startPos, 0.1f).SetLoops(4, LoopType.Restart);
+            part.DOMove(startPos, 0.1f).SetLoops(4, LoopType.Restart);
             bowlWater.GetComponent<Image>().DOFillAmount(1, 0.4f);
             AudioManager.Instance.PlaySoundEffect("Effect/Perfume/pouring");
         }

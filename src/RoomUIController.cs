@@ -32,11 +32,11 @@ public class RoomUIController : MonoBehaviour
     void SetToolIconsClickSound(RectTransform icons)
     {
         if (icons) {
-            foreach (var itb in icons.GetComponentsInChildren<UITouchScale>(true))
+            foreach (var toolIcon in icons.GetComponentsInChildren<UITouchScale>(true))
             {
                 // The per-icon click sound is cleared so only the shared icon sound plays.
-                itb.clickSound = null;
-                itb.onTouchClick.AddListener(delegate () {
+                toolIcon.clickSound = null;
+                toolIcon.onTouchClick.AddListener(delegate () {
                     GamePageManager.gamePageInstance.PlayClickIconsSound();
                 });
             }
@@ -53,9 +53,9 @@ public class RoomUIController : MonoBehaviour
     void UnlockToolIcons(Transform icons)
     {
         if (icons) {
-            foreach (var itb in icons.GetComponentsInChildren<ToolIconButton>(true))
+            foreach (var toolIcon in icons.GetComponentsInChildren<ToolIconButton>(true))
             {
-                itb.Unlock(false);
+                toolIcon.Unlock(false);
             }
         }
     }
@@ -69,18 +69,18 @@ public class RoomUIController : MonoBehaviour
         {
             // Only child 0 is moved out; the content holds at most one bar because ShowSecondBar
             // clears before parenting a different one.
-            var itShow = m_SecondContent.GetChild(0) as RectTransform;
-            itShow.SetParent(transform);
+            var child = m_SecondContent.GetChild(0) as RectTransform;
+            child.SetParent(transform);
             // The bar is reparented to this controller and parked far off-screen, hidden, so it
             // can be shown again later.
-            itShow.anchoredPosition = new Vector2(2000, 2000);
-            itShow.gameObject.SetActive(false);
+            child.anchoredPosition = new Vector2(2000, 2000);
+            child.gameObject.SetActive(false);
         }
     }
     void ResetBarToggle(RectTransform barIcon)
     {
-        var arrayT = barIcon.GetComponentsInChildren<Toggle>();
-        foreach (var t in arrayT)
+        var toggles = barIcon.GetComponentsInChildren<Toggle>();
+        foreach (var t in toggles)
         {
             t.isOn = false;
         }

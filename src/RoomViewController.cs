@@ -46,8 +46,8 @@ public class RoomViewController : BaseView{
         // The variant index is the text after the last underscore of the clicked object's name.
         // For "desk_3" that gives 3 and loads "room/desk/3.png". A name with no underscore, or a
         // non-numeric tail, makes int.Parse throw.
-        var si = int.Parse(go.name.Substring(go.name.LastIndexOf("_") + 1));
-        string path = "room/desk/" + si + ".png";
+        var index = int.Parse(go.name.Substring(go.name.LastIndexOf("_") + 1));
+        string path = "room/desk/" + index + ".png";
         StartCoroutine(LoadSpriteAndReplace(path, desk));
 
         if (desk.gameObject.activeSelf == false)
@@ -91,9 +91,9 @@ public class RoomViewController : BaseView{
 
     public void ChangeFlower(GameObject go)
     {
-        var si = int.Parse(go.name.Substring(go.name.LastIndexOf("_") + 1));
+        var index = int.Parse(go.name.Substring(go.name.LastIndexOf("_") + 1));
 
-        string path = "room/flower/" + si + ".png";
+        string path = "room/flower/" + index + ".png";
         // The loaded texture is shown first on flysprite, which flies from the clicked icon to the
         // flower spot. Only then does it replace the flower's sprite.
         StartCoroutine(LoadTexture(path, t =>
@@ -428,20 +428,20 @@ public class RoomViewController : BaseView{
         tf.localScale = new Vector3(0.5f,0.5f,0.5f);
 
         int renderOrder = 35;
-        var pss = tf.GetComponentsInChildren<SpriteRenderer>();
-        for (int i = 0; i < pss.Length; i++)
+        var renderers = tf.GetComponentsInChildren<SpriteRenderer>();
+        for (int i = 0; i < renderers.Length; i++)
         {
-            pss[i].sortingLayerName = "Default";
+            renderers[i].sortingLayerName = "Default";
             // The offset of 35 is added to each renderer's own order, which keeps the cake's
             // internal layering.
-            pss[i].sortingOrder += renderOrder;
+            renderers[i].sortingOrder += renderOrder;
         }
 
-        var css = tf.GetComponentsInChildren<Collider2D>();
-        for (int i = 0; i < css.Length; i++)
+        var colliders = tf.GetComponentsInChildren<Collider2D>();
+        for (int i = 0; i < colliders.Length; i++)
         {
             // Colliders are removed so the placed cake no longer reacts to drag or hover.
-            Destroy(css[i]);
+            Destroy(colliders[i]);
         }
 
 

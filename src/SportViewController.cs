@@ -23,7 +23,7 @@ public class SportViewController : BaseView
 
     private int m_curAnimationCount = 0;
     private int m_maxAnimationCount = 10;
-    bool m_isLager = true;
+    bool m_isIncreasing = true;
     bool m_isStopAnimation = false;
 
     float m_sliderValue;
@@ -57,10 +57,10 @@ public class SportViewController : BaseView
             return;
         }
 
-        // One repetition is a full sweep up to 0.5 and back down to 0. While m_isLager is true the
-        // slider may only rise, and after that it may only fall. Any move against the allowed
+        // One repetition is a full sweep up to 0.5 and back down to 0. While m_isIncreasing is true
+        // the slider may only rise, and after that it may only fall. Any move against the allowed
         // direction snaps back to m_sliderValue.
-        if (m_isLager)
+        if (m_isIncreasing)
         {
             if (sliderController.value < m_sliderValue)
             {
@@ -73,7 +73,7 @@ public class SportViewController : BaseView
                 if (sliderController.value > 0.499f)
                 {
                     ShowSliderDirection(false);
-                    m_isLager = false;
+                    m_isIncreasing = false;
                     SportPageManager.Instance.uiController.ShowProgress((m_curAnimationCount + 0.5f) / m_maxAnimationCount);
                 }
                 m_sliderValue = sliderController.value;
@@ -97,7 +97,7 @@ public class SportViewController : BaseView
                 if (sliderController.value < 0.001f)
                 {
                     ShowSliderDirection(true);
-                    m_isLager = true;
+                    m_isIncreasing = true;
                     m_curAnimationCount++;
                     SportPageManager.Instance.uiController.ShowProgress((float)m_curAnimationCount / m_maxAnimationCount);
 
@@ -113,9 +113,9 @@ public class SportViewController : BaseView
         }
     }
 
-    void ShowSliderDirection(bool isLager)
+    void ShowSliderDirection(bool isIncreasing)
     {
-        if (isLager)
+        if (isIncreasing)
         {
             up.gameObject.SetActive(true);
             down.gameObject.SetActive(false);
