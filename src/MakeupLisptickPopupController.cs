@@ -155,10 +155,10 @@ public class MakeupLisptickPopupController : BasePopUp
         // grabbing gems; other bars turn them back on.
         if(bar == this.color1Icons)
         {
-            var objs = this.mouthContainer.GetComponentsInChildren<Collider2D>(true);
-            foreach ( var o in objs)
+            var colliders = this.mouthContainer.GetComponentsInChildren<Collider2D>(true);
+            foreach (var collider in colliders)
             {
-                o.enabled = false;
+                collider.enabled = false;
             }
 
             if(this.handTip)
@@ -172,10 +172,10 @@ public class MakeupLisptickPopupController : BasePopUp
         }
         else
         {
-            var objs = this.mouthContainer.GetComponentsInChildren<Collider2D>(true);
-            foreach (var o in objs)
+            var colliders = this.mouthContainer.GetComponentsInChildren<Collider2D>(true);
+            foreach (var collider in colliders)
             {
-                o.enabled = true;
+                collider.enabled = true;
             }
             if (this.handTip)
             {

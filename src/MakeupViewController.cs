@@ -98,9 +98,7 @@ public class MakeupViewController : BaseView {
     /// </summary>
     public void ChangeHairColor(GameObject go)
     {
-        string goName = go.name;
-
-        string name = goName.Substring(go.name.LastIndexOf("_") + 1);
+        string name = go.name.Substring(go.name.LastIndexOf("_") + 1);
 
         string path = "makeup/rang_fa/" + name + ".png";
 
@@ -188,9 +186,7 @@ public class MakeupViewController : BaseView {
     /// </summary>
     public void ChangeEyebrow(GameObject go)
     {
-        string goName = go.name;
-
-        string name = goName.Substring(go.name.LastIndexOf("_") + 1);
+        string name = go.name.Substring(go.name.LastIndexOf("_") + 1);
 
         string path = "makeup/eyebrow/" + name + ".png";
 
@@ -366,9 +362,7 @@ public class MakeupViewController : BaseView {
     /// </summary>
     public void ChangeBlusher(GameObject go)
     {
-        string goName = go.name;
-        
-        string name = goName.Substring(go.name.LastIndexOf("_") + 1);
+        string name = go.name.Substring(go.name.LastIndexOf("_") + 1);
         
         string path = "makeup/blusher/" + name + ".png";
 

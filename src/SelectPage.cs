@@ -38,9 +38,9 @@ public class SelectPage : MonoBehaviour
 	public void OnSelect(GameObject go){
 		// Object names end in "_N" with N from 1 to 9; the text after the last underscore must
 		// parse as an integer.
-		string goName = go.name.Substring(go.name.LastIndexOf("_") + 1);
+		string suffix = go.name.Substring(go.name.LastIndexOf("_") + 1);
 		if (onClickAction != null) {
-			onClickAction(int.Parse (goName));
+			onClickAction(int.Parse (suffix));
 		}
 	}
 
